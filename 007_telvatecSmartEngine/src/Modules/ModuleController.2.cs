@@ -15,7 +15,7 @@ namespace telvatec.SmartEngine.Modules
     /// Static entry point for placing modules on pages, reading them through the data cache and
     /// keeping each module's private settings.
     /// </summary>
-    public class ModuleController
+    public partial class ModuleController
     {
         public ModuleController()
         {

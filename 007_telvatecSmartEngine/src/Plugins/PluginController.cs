@@ -1,6 +1,5 @@
 using System.Web;
 using telvatec.SmartEngine.Cache;
-using telvatec.SmartEngine.Base;
 
 namespace telvatec.SmartEngine.Plugins
 {
