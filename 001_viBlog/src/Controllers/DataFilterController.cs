@@ -288,19 +288,17 @@ namespace viBlog.Controllers
             switch (GetFilter(ModuleId).FilterType)
             {
                 case FILTER.LATEST_BY_DATE:
-                    // Only pages with an index below the last index returned above are served, so
-                    // the last page of the newest-by-date filter gets null.
-                    if (GetFilteredDataPagesCount(ModuleId) > PageNo)
+                    // Pages up to the last index returned above are served.
+                    if (GetFilteredDataPagesCount(ModuleId) >= PageNo)
                     {
                         // Fetches every post up to the end of the requested page and then slices;
                         // for example, page 2 at 5 per page fetches 15 and takes items 10 to 14.
                         count = df.ItemsCount * PageNo + df.ItemsCount;
                         posts = PostController.GetPosts(count);
 
-                        // The start index is ItemsCount * PageNo, and GetRange throws if that
-                        // start plus the length goes past the list end.
-                        if (posts.Count < df.ItemsCount)
-                            return posts.GetRange(df.ItemsCount * PageNo, posts.Count);
+                        // A short last page takes the rest of the list from the page's start.
+                        if (posts.Count < count)
+                            return posts.GetRange(df.ItemsCount * PageNo, posts.Count - df.ItemsCount * PageNo);
                         else
                             return posts.GetRange(df.ItemsCount * PageNo, df.ItemsCount);
                     }
@@ -315,8 +313,8 @@ namespace viBlog.Controllers
 
                         posts = PostController.GetPosts(c, count);
 
-                        if (posts.Count < df.ItemsCount)
-                            return posts.GetRange(df.ItemsCount * PageNo, posts.Count);
+                        if (posts.Count < count)
+                            return posts.GetRange(df.ItemsCount * PageNo, posts.Count - df.ItemsCount * PageNo);
                         else
                             return posts.GetRange(df.ItemsCount * PageNo, df.ItemsCount);
                     }
@@ -330,8 +328,8 @@ namespace viBlog.Controllers
                         count = df.ItemsCount * PageNo + df.ItemsCount;
                         posts = PostController.GetPosts(t, count);
 
-                        if (posts.Count < df.ItemsCount)
-                            return posts.GetRange(df.ItemsCount * PageNo, posts.Count);
+                        if (posts.Count < count)
+                            return posts.GetRange(df.ItemsCount * PageNo, posts.Count - df.ItemsCount * PageNo);
                         else
                             return posts.GetRange(df.ItemsCount * PageNo, df.ItemsCount);
                     }
@@ -345,8 +343,8 @@ namespace viBlog.Controllers
                     // relies on a non-null list for the slice that follows.
                     posts = PostController.GetPosts(df.Data, count);
 
-                    if (posts.Count < df.ItemsCount)
-                        return posts.GetRange(df.ItemsCount * PageNo, posts.Count);
+                    if (posts.Count < count)
+                        return posts.GetRange(df.ItemsCount * PageNo, posts.Count - df.ItemsCount * PageNo);
                     else
                         return posts.GetRange(df.ItemsCount * PageNo, df.ItemsCount);
 
