@@ -311,7 +311,7 @@ namespace viNews.Controllers
                     if (Count % filter.ItemsCount > 0)
                         PagesCount++;
 
-                    // With 0 items this returns -1, so no PageNo passes the "> PageNo" check in
+                    // With 0 items this returns -1, so no PageNo passes the ">= PageNo" check in
                     // the paged fetch.
                     return (PagesCount - 1);
 
@@ -406,9 +406,9 @@ namespace viNews.Controllers
             switch (GetFilter(ModuleId).FilterType)
             {
                 case FILTER.LATEST_BY_DATE:
-                    // Only this filter type checks the page bound; it also means the last page
-                    // index itself is rejected because the test is strictly greater.
-                    if (GetFilteredDataPagesCount(ModuleId) > PageNo)
+                    // Only this filter type checks the page bound, which takes in the last page
+                    // index.
+                    if (GetFilteredDataPagesCount(ModuleId) >= PageNo)
                     {
                         // For large PageNo and ItemsCount this product can overflow int.
                         ItemsToBeFetched =

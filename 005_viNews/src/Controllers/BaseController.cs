@@ -1,0 +1,62 @@
+#region "references"
+using System;
+using System.Collections;
+using System.Data;
+using viNews.Providers;
+using telvatec.SmartEngine.Cache;
+#endregion // references
+
+namespace viNews.Controllers
+{
+    /// <summary>
+    /// Base Controller
+    /// <para>Holds the news page ids, read from the base settings table and kept in one cache
+    /// entry</para>
+    /// </summary>
+    public class BaseController
+    {
+        public const string KEY_BASE_SETTINGS = "newsBaseSettings";
+        private static Hashtable _Settings;
+
+        /// <summary>
+        /// Page that /news leads to; 0 when the setting is missing
+        /// </summary>
+        public static int FrontPageId
+        {
+            get { return Convert.ToInt32(Settings["FrontPageId"]); }
+        }
+
+        /// <summary>
+        /// Page that shows a news item of a category without a content page of its own
+        /// </summary>
+        public static int ContentPageId
+        {
+            get { return Convert.ToInt32(Settings["ContentPageId"]); }
+        }
+
+        private static Hashtable Settings
+        {
+            get
+            {
+                _Settings = (Hashtable)DataCache.GetCache(KEY_BASE_SETTINGS);
+                if (_Settings == null)
+                {
+                    _Settings = new Hashtable();
+                    IDataReader reader = viNewsDataProvider.Provider.GetBaseSettings();
+                    while (reader.Read())
+                    {
+                        if (reader["SettingName"] != DBNull.Value)
+                        {
+                            if (reader["SettingValue"] != DBNull.Value)
+                                _Settings[(string)reader["SettingName"]] = (string)reader["SettingValue"];
+                            else
+                                _Settings[(string)reader["SettingName"]] = "";
+                        }
+                    }
+                    DataCache.SetCache(KEY_BASE_SETTINGS, _Settings);
+                }
+                return _Settings;
+            }
+        }
+    }
+}
