@@ -268,3 +268,6 @@ $$;
 CREATE FUNCTION viBlogDeleteComments(int) RETURNS void LANGUAGE sql AS $$
     DELETE FROM viBlogComments WHERE PostId = $1;
 $$;
+
+-- The module control that the engine loads for this product.
+INSERT INTO ModulesInstalled (Package, Name, ModuleUrl, ModuleSettingsUrl) VALUES ('viBlog', 'viBlog', 'viBlog/Blog.ascx', NULL);

@@ -184,3 +184,6 @@ $$;
 CREATE FUNCTION viForumGetUser(text) RETURNS SETOF viForumUsers LANGUAGE sql AS $$
     SELECT * FROM viForumUsers WHERE UserName = $1;
 $$;
+
+-- The module control that the engine loads for this product.
+INSERT INTO ModulesInstalled (Package, Name, ModuleUrl, ModuleSettingsUrl) VALUES ('viForum', 'viForum', 'viForum/Forum.ascx', NULL);

@@ -231,3 +231,6 @@ $$;
 CREATE FUNCTION viNewsDeleteComments(int) RETURNS void LANGUAGE sql AS $$
     DELETE FROM viNewsComments WHERE NewsId = $1;
 $$;
+
+-- The module control that the engine loads for this product.
+INSERT INTO ModulesInstalled (Package, Name, ModuleUrl, ModuleSettingsUrl) VALUES ('viNews', 'viNews', 'viNews/News.ascx', NULL);

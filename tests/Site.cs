@@ -1,8 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
 using Npgsql;
+using SiteServer;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -10,17 +14,31 @@ using Xunit;
 namespace Tests
 {
     /// <summary>
-    /// Lives in the ASP.NET application domain of a copy of web/ and runs test code there, inside a
-    /// request context, so web.config, the cache and the providers work as in the site.
+    /// Lives in the ASP.NET application domain of a copy of web/: runs test code there, inside a
+    /// request context, so web.config, the cache and the providers work as in the site, and
+    /// serves requests through the same domain.
     /// </summary>
-    public class SiteHost : MarshalByRefObject
+    public class TestSiteHost : SiteHost
     {
-        public override object InitializeLifetimeService() { return null; }
-
         public void Run(Action action)
         {
+            Call<object>(null, action);
+        }
+
+        public T Call<T>(Func<T> function)
+        {
+            return Call<T>(function, null);
+        }
+
+        private T Call<T>(Func<T> function, Action action)
+        {
             HttpContext.Current = new HttpContext(new SimpleWorkerRequest("", "", new StringWriter()));
-            try { action(); }
+            try
+            {
+                if (action != null)
+                    action();
+                return function == null ? default(T) : function();
+            }
             catch (Exception e) { throw new Exception(e.ToString()); }
             finally { HttpContext.Current = null; }
         }
@@ -32,7 +50,7 @@ namespace Tests
     public static class Site
     {
         public const string TestDatabase = "telvatec_test";
-        private static SiteHost _host;
+        private static TestSiteHost _host;
         private static string _connectionString;
 
         /// <summary>
@@ -43,10 +61,59 @@ namespace Tests
             Host.Run(action);
         }
 
+        public static T Run<T>(Func<T> function)
+        {
+            return Host.Call(function);
+        }
+
+        /// <summary>
+        /// Requests a site address ("blog/post/1/a.aspx?x=1") with the cookies given, posting the
+        /// form fields when there are any.
+        /// </summary>
+        public static SiteResponse Request(string url, string cookies = null, string form = null)
+        {
+            string[] parts = url.Split(new[] { '?' }, 2);
+            List<string[]> headers = new List<string[]>();
+            if (cookies != null)
+                headers.Add(new[] { "Cookie", cookies });
+            if (form != null)
+                headers.Add(new[] { "Content-Type", "application/x-www-form-urlencoded" });
+            return Host.Process(form == null ? "GET" : "POST", parts[0], parts.Length > 1 ? parts[1] : "",
+                headers.ToArray(), form == null ? null : Encoding.UTF8.GetBytes(form), 80);
+        }
+
+        /// <summary>
+        /// Posts the form of a page back to its action, with its hidden fields and the fields given
+        /// by the end of their names.
+        /// </summary>
+        public static SiteResponse Submit(SiteResponse page, string cookies, params string[] fields)
+        {
+            string html = page.Text;
+            StringBuilder form = new StringBuilder();
+            foreach (Match hidden in Regex.Matches(html, "<input type=\"hidden\" name=\"([^\"]*)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+                form.Append(hidden.Groups[1].Value + "=" + HttpUtility.UrlEncode(HttpUtility.HtmlDecode(hidden.Groups[2].Value)) + "&");
+            for (int i = 0; i < fields.Length; i += 2)
+            {
+                string name = Regex.Match(html, "name=\"([^\"]*" + Regex.Escape(fields[i]) + ")\"").Groups[1].Value;
+                form.Append(HttpUtility.UrlEncode(name) + "=" + HttpUtility.UrlEncode(fields[i + 1]) + "&");
+            }
+            string action = HttpUtility.HtmlDecode(Regex.Match(html, "<form [^>]*action=\"([^\"]*)\"").Groups[1].Value);
+            return Request(action.TrimStart('/'), cookies, form.ToString());
+        }
+
+        /// <summary>Signs in through Login.aspx; returns the cookie, or null.</summary>
+        public static string SignIn(string userName, string password)
+        {
+            SiteResponse login = Request("Login.aspx");
+            SiteResponse response = Submit(login, null, "UserName", userName, "Password", password, "LoginButton", "Log In");
+            string cookie = response.Header("Set-Cookie");
+            return cookie == null ? null : cookie.Split(';')[0];
+        }
+
         /// <summary>Runs test data SQL against the test database.</summary>
         public static void Sql(string sql)
         {
-            var host = Host;
+            Host.ToString();
             using (var connection = new NpgsqlConnection(_connectionString))
             using (var command = new NpgsqlCommand(sql, connection))
             {
@@ -57,7 +124,7 @@ namespace Tests
 
         public static string SiteDirectory { get; private set; }
 
-        public static SiteHost Host
+        public static TestSiteHost Host
         {
             get
             {
@@ -70,7 +137,7 @@ namespace Tests
             }
         }
 
-        private static SiteHost Start()
+        private static TestSiteHost Start()
         {
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "web", "web.config")))
@@ -88,7 +155,7 @@ namespace Tests
             int start = text.IndexOf("Host=");
             _connectionString = text.Substring(start, text.IndexOf('"', start) - start);
             SiteDirectory = site;
-            return (SiteHost)ApplicationHost.CreateApplicationHost(typeof(SiteHost), "/", site);
+            return (TestSiteHost)ApplicationHost.CreateApplicationHost(typeof(TestSiteHost), "/", site);
         }
 
         private static void Copy(string from, string to)

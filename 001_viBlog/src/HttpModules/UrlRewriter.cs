@@ -31,7 +31,8 @@ namespace viBlog.HttpModules
             string temp = HandleURL(url, context);
             // When no rule matches, HandleURL returns the same path, so the request continues
             // unchanged.
-            context.RewritePath(temp);
+            if (temp != url)
+                context.RewritePath(temp);
             
         }
 

@@ -26,11 +26,12 @@ namespace viForum.HttpModules
         {
             HttpContext context = ((HttpApplication)sender).Context;
             
-            // Lower-casing the path here makes every later segment match regardless of case, and
-            // it also lower-cases the path returned when nothing matches.
+            // Lower-casing the path here makes every later segment match regardless of case; a
+            // path that nothing matches is left as it is.
             string path = context.Request.Url.AbsolutePath.ToLower();
             string pathAndQuery = HandleURL(path, context);
-            context.RewritePath(pathAndQuery);
+            if (pathAndQuery != path)
+                context.RewritePath(pathAndQuery);
         }
 
         private string HandleURL(string url, HttpContext context)

@@ -26,7 +26,7 @@ namespace viNews.HttpModules
         void context_BeginRequest(object sender, EventArgs e)
         {
             // Every request passes through here, including static files; unmatched paths are
-            // rewritten to themselves.
+            // left as they are.
             HttpContext context = ((HttpApplication)sender).Context;
 
             // The path is lowercased before matching, so slugs and the "news" prefix are compared
@@ -39,7 +39,8 @@ namespace viNews.HttpModules
             // This is possible because the HttpContext.RewritePath(String) method
             // changes the path internally, so all subsequent parsing of the request
             // is based on the new path.
-            context.RewritePath(rewriteUrl);
+            if (rewriteUrl != url)
+                context.RewritePath(rewriteUrl);
         }
 
         String HandleURL(String url, HttpContext context)

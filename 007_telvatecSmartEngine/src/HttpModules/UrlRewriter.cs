@@ -30,8 +30,10 @@ namespace telvatec.SmartEngine.HttpModules
             // The path is lowercased, so the switch in HandleURL matches without regard to case.
             string url = context.Request.Url.AbsolutePath.ToLower();
             string newurl = HandleURL(url, context);
-            // Runs for every request; paths that are not handled are rewritten to themselves.
-            context.RewritePath(newurl);
+            // Runs for every request; paths that are not handled are left as they are, so a
+            // rewrite made by another module stands.
+            if (newurl != url)
+                context.RewritePath(newurl);
         }
 
         private string HandleURL(string url, HttpContext context)
