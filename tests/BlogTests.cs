@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using telvatec.SmartEngine.Modules;
 using viBlog.Classes;
 using viBlog.Controllers;
 using Xunit;
@@ -312,6 +313,77 @@ namespace Tests
             Assert.Equal("HTTPS://example.org", comment.Website);
             comment.Website = "example.org";
             Assert.Equal("http://example.org", comment.Website);
+        }
+    
+        private static int BlogPage(string title)
+        {
+            int page = SiteTests.NewPage(title);
+            SiteTests.AddModule("viBlog", page, "ContentPane", "Blog");
+            BlogController.BlogPageId = page;
+            return page;
+        }
+
+        [Fact]
+        public void RewriterAddresses()
+        {
+            int[] ids = Site.Run(() =>
+            {
+                BlogPage("Blog page");
+                int a = NewPost("Addressed", new DateTime(2150, 7, 1));
+                int b = NewPost("Tagged", new DateTime(2150, 8, 1));
+                NewCategory("Rewrites", a);
+                TagController.AddTag(new Tag("Sunny"));
+                TagController.InsertTag(TagController.GetTag("sunny").TagId, b);
+                return new[] { a, b };
+            });
+
+            Assert.Equal("Blog page", Site.Title(Site.Request("blog")));
+            Assert.Equal("Blog page", Site.Title(Site.Request("Blog/Author/ann.aspx")));
+            Assert.Contains("<p>Addressed</p>", Site.Request("blog/post/" + ids[0] + "/addressed.aspx").Text);
+            string category = Site.Request("Blog/Category/Rewrites.aspx").Text;
+            Assert.Contains(">Addressed</a></h3>", category);
+            Assert.DoesNotContain(">Tagged</a></h3>", category);
+            string tag = Site.Request("blog/tag/sunny.aspx").Text;
+            Assert.Contains(">Tagged</a></h3>", tag);
+            Assert.DoesNotContain(">Addressed</a></h3>", tag);
+            string month = Site.Request("blog/archive/2150/8.aspx").Text;
+            Assert.Contains(">Tagged</a></h3>", month);
+            Assert.DoesNotContain(">Addressed</a></h3>", month);
+        }
+
+        [Fact]
+        public void ModuleShowsPostsAndTakesComments()
+        {
+            int[] ids = Site.Run(() =>
+            {
+                int page = BlogPage("Blog module");
+                int a = NewPost("Listed", new DateTime(2150, 9, 1));
+                NewFilter(ModuleController.GetModules(page).Single().ModuleId, DataFilterController.FILTER.POSTS_LIST, a.ToString(), 5);
+                BlogController.ModerateComments = false;
+                return new[] { page, a };
+            });
+
+            string list = Site.Request("Default.aspx?PageId=" + ids[0]).Text;
+            Assert.Contains(">Listed</a></h3>", list);
+            Assert.Contains("About Listed", list);
+
+            string address = "blog/post/" + ids[1] + "/listed.aspx";
+            SiteServer.SiteResponse post = Site.Request(address);
+            Assert.Contains("<p>Listed</p>", post.Text);
+            SiteServer.SiteResponse added = Site.Submit(post, null, "CommentAuthor", "Gus", "CommentWebsite", "gus.example.org",
+                "CommentContent", "Nice post", "AddComment", "Add comment");
+            Assert.Equal(302, added.Status);
+            Assert.Equal("/" + address, added.Header("Location"));
+            post = Site.Request(address);
+            Assert.Contains("<a href=\"http://gus.example.org\" rel=\"nofollow\">Gus</a>", post.Text);
+            Assert.Contains("<p>Nice post</p>", post.Text);
+            Assert.Contains("1 comments", post.Text);
+
+            Site.Run(() => BlogController.ModerateComments = true);
+            Site.Submit(post, null, "CommentAuthor", "Hal", "CommentContent", "Held back", "AddComment", "Add comment");
+            Site.Run(() => BlogController.ModerateComments = false);
+            Assert.DoesNotContain("Held back", Site.Request(address).Text);
+            Assert.Contains(ids[1], Site.Run(() => CommentController.GetUnapprovedComments().Select(c => c.PostId).ToArray()));
         }
     }
 }

@@ -169,16 +169,16 @@ namespace Tests
         [Fact]
         public void InstalledModules()
         {
-            Site.Sql("INSERT INTO ModulesInstalled (Package, Name, ModuleUrl, ModuleSettingsUrl) VALUES ('engine', 'Engine test', 'Engine/Test.ascx', 'Engine/TestSettings.ascx')");
             Site.Run(() =>
             {
-                ModuleInstalled installed = ModulesInstalledController.GetInstalledModules().Single(m => m.Name == "Engine test");
-                Assert.Equal("Engine/Test.ascx", installed.ModuleUrl);
+                ModuleInstalled installed = ModulesInstalledController.GetInstalledModules().Single(m => m.Package == "viBlog");
+                Assert.Equal("viBlog/Blog.ascx", installed.ModuleUrl);
                 Assert.Same(installed, ModulesInstalledController.GetInstalledModule(installed.ModuleInstalledId));
+                Assert.Null(ModulesInstalledController.GetInstalledModule(999999));
 
                 int pageId = PageController.AddPage(new PageInfo("installed", "Installed"));
                 int id = ModuleController.AddModule(new ModuleInfo(installed.ModuleInstalledId, pageId, "left"));
-                Assert.Equal("Engine/TestSettings.ascx", ModuleController.GetModule(id).ModuleSettingsUrl);
+                Assert.Equal("viBlog/Blog.ascx", ModuleController.GetModule(id).ModuleUrl);
             });
         }
     }

@@ -214,5 +214,79 @@ namespace Tests
                 Assert.Null(UserController.GetUser("nobody"));
             });
         }
+    
+        /// <summary>
+        /// The four forum pages, each with the forum module, and a forum with a thread and a reply:
+        /// page ids, then the forum and thread ids.
+        /// </summary>
+        private static int[] ForumSite(string prefix)
+        {
+            int front = SiteTests.NewPage(prefix + " forums");
+            int list = SiteTests.NewPage(prefix + " threads");
+            int threadPage = SiteTests.NewPage(prefix + " thread");
+            int editor = SiteTests.NewPage(prefix + " editor");
+            foreach (int page in new[] { front, list, threadPage, editor })
+                SiteTests.AddModule("viForum", page, "ContentPane", "Forum");
+            BaseController.ForumPageId = front;
+            BaseController.ForumThreadListPageId = list;
+            BaseController.ForumThreadPageId = threadPage;
+            BaseController.ForumEditorPageId = editor;
+
+            Forum forum = NewForum(prefix + " category", prefix + " forum");
+            int thread = NewThread(forum.ForumId, prefix + " question", new DateTime(2100, 5, 1));
+            NewReply(thread, prefix + " answer", new DateTime(2100, 5, 2));
+            return new[] { front, list, threadPage, editor, forum.ForumId, thread };
+        }
+
+        [Fact]
+        public void RewriterAddresses()
+        {
+            int[] ids = Site.Run(() => ForumSite("Rewrite"));
+
+            Assert.Equal("Rewrite forums", Site.Title(Site.Request("forum")));
+            SiteServer.SiteResponse list = Site.Request("Forum/" + ids[4] + "/Rewrite forum.aspx");
+            Assert.Equal("Rewrite threads", Site.Title(list));
+            Assert.Contains(">Rewrite question</a>", list.Text);
+            SiteServer.SiteResponse thread = Site.Request("forum/thread/" + ids[5] + "/question.aspx");
+            Assert.Equal("Rewrite thread", Site.Title(thread));
+            Assert.Contains("<p>Rewrite answer</p>", thread.Text);
+            Assert.Equal("Rewrite editor", Site.Title(Site.Request("forum/editor/addthread/" + ids[4] + ".aspx")));
+            Assert.Equal("Rewrite editor", Site.Title(Site.Request("forum/editor/addreply/" + ids[4] + "/" + ids[5] + ".aspx")));
+            Assert.Equal(404, Site.Request("forum/thread/999999/none.aspx").Status);
+        }
+
+        [Fact]
+        public void ModuleListsForumsAndTakesPostsFromMembers()
+        {
+            int[] ids = Site.Run(() =>
+            {
+                SiteTests.NewMember("gwen", null);
+                return ForumSite("Module");
+            });
+
+            string front = Site.Request("forum").Text;
+            Assert.Contains(">Module forum</a> 1 threads, 2 posts", front);
+            Assert.Contains("Sign in", Site.Request("forum/editor/addthread/" + ids[4] + ".aspx").Text);
+
+            string cookie = Site.SignIn("gwen", "secret");
+            SiteServer.SiteResponse editor = Site.Request("forum/editor/addthread/" + ids[4] + ".aspx", cookie);
+            SiteServer.SiteResponse added = Site.Submit(editor, cookie, "EditorTitle", "New topic", "EditorContent", "Topic text", "Submit", "Post");
+            Assert.Equal(302, added.Status);
+            string threadUrl = added.Header("Location");
+            Assert.Contains("/Forum/Thread/", threadUrl);
+            Assert.Equal(1, Site.Run(() => UserController.GetUser("gwen").PostsCount));
+
+            int threadId = int.Parse(threadUrl.Split('/')[5]);
+            editor = Site.Request("forum/editor/addreply/" + ids[4] + "/" + threadId + ".aspx", cookie);
+            Site.Submit(editor, cookie, "EditorContent", "My own answer", "Submit", "Post");
+            string thread = Site.Request("forum/thread/" + threadId + "/topic.aspx").Text;
+            Assert.Contains("<h3>New topic</h3>", thread);
+            Assert.Contains("gwen, ", thread);
+            Assert.Contains("<p>My own answer</p>", thread);
+            Assert.Equal(2, Site.Run(() => UserController.GetUser("gwen").PostsCount));
+
+            Site.Run(() => System.Web.Security.Membership.DeleteUser("gwen"));
+            Assert.True(Site.Run(() => UserController.GetUser("gwen") == null));
+        }
     }
 }

@@ -252,5 +252,70 @@ namespace Tests
                 Assert.Empty(DataFilterController.GetFilteredData(80005));
             });
         }
+    
+        /// <summary>
+        /// A news front page whose module lists a category, a page for the category and for its
+        /// child, a content page, and news in both categories: page ids, then news ids.
+        /// </summary>
+        private static int[] NewsSite(string prefix)
+        {
+            int front = SiteTests.NewPage(prefix + " news");
+            int categoryPage = SiteTests.NewPage(prefix + " category");
+            int childPage = SiteTests.NewPage(prefix + " child");
+            int content = SiteTests.NewPage(prefix + " content");
+            int module = SiteTests.AddModule("viNews", front, "ContentPane", "News");
+            SiteTests.AddModule("viNews", content, "ContentPane", "Item");
+            foreach (string key in new[] { "FrontPageId", "ContentPageId" })
+            {
+                viNewsDataProvider.Provider.DeleteBaseSetting(key);
+                viNewsDataProvider.Provider.AddBaseSetting(key, (key == "FrontPageId" ? front : content).ToString());
+            }
+
+            viNewsDataProvider.Provider.AddCategory(prefix + "Sport", 0, categoryPage, 0);
+            DataCache.DeleteCacheMultiple("news");
+            Category sport = CategoryController.GetCategory(prefix + "sport", 0);
+            viNewsDataProvider.Provider.AddCategory(prefix + "Tennis", sport.CategoryId, childPage, 0);
+            DataCache.DeleteCacheMultiple("news");
+            Category tennis = CategoryController.GetCategory(prefix + "tennis", sport.CategoryId);
+
+            int a = NewNews(prefix + " match", new DateTime(2100, 8, 1), sport.CategoryId, true);
+            int b = NewNews(prefix + " final", new DateTime(2100, 8, 2), tennis.CategoryId, true);
+            int hidden = NewNews(prefix + " draft", new DateTime(2100, 8, 3), sport.CategoryId, false);
+            NewFilter(module, DataFilterController.FILTER.LATEST_BY_CATEGORY, sport.CategoryId.ToString(), 5);
+            return new[] { front, categoryPage, childPage, content, a, b, hidden };
+        }
+
+        [Fact]
+        public void RewriterAddresses()
+        {
+            int[] ids = Site.Run(() => NewsSite("rw"));
+
+            Assert.Equal("rw news", Site.Title(Site.Request("news")));
+            Assert.Equal("rw category", Site.Title(Site.Request("news/rwsport.aspx")));
+            Assert.Equal("rw child", Site.Title(Site.Request("News/rwSport/rwTennis.aspx")));
+            SiteServer.SiteResponse item = Site.Request("news/rwsport/" + ids[4] + "/rw match.aspx");
+            Assert.Equal("rw content", Site.Title(item));
+            Assert.Contains("<p>rw match</p>", item.Text);
+            item = Site.Request("news/rwsport/rwtennis/" + ids[5] + "/rw final.aspx");
+            Assert.Equal("rw content", Site.Title(item));
+            Assert.Contains("<p>rw final</p>", item.Text);
+            Assert.Equal(404, Site.Request("news/rwsport/" + ids[6] + "/rw draft.aspx").Status);
+            Assert.Equal(404, Site.Request("news/nosuchcategory.aspx").Status);
+        }
+
+        [Fact]
+        public void ModuleListsItsFilterAndShowsAnItem()
+        {
+            string url = Site.Run(() => NewsController.GetNews(NewsSite("mod")[4]).Url);
+
+            string list = Site.Request("news").Text;
+            Assert.Contains("<a href=\"" + url + "\">mod match</a>", list);
+            Assert.Contains("<p>About mod match</p>", list);
+            Assert.DoesNotContain("mod draft", list);
+
+            string item = Site.Request(url.Substring(url.IndexOf("/news/") + 1)).Text;
+            Assert.Contains("<h3>mod match</h3>", item);
+            Assert.Contains(", ann</div><p>mod match</p>", item);
+        }
     }
 }

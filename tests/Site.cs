@@ -5,7 +5,6 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.Hosting;
-using Npgsql;
 using SiteServer;
 using Xunit;
 
@@ -51,7 +50,6 @@ namespace Tests
     {
         public const string TestDatabase = "telvatec_test";
         private static TestSiteHost _host;
-        private static string _connectionString;
 
         /// <summary>
         /// Runs the action in the site's domain; it must capture nothing, since it crosses domains.
@@ -105,21 +103,22 @@ namespace Tests
         public static string SignIn(string userName, string password)
         {
             SiteResponse login = Request("Login.aspx");
-            SiteResponse response = Submit(login, null, "UserName", userName, "Password", password, "LoginButton", "Log In");
-            string cookie = response.Header("Set-Cookie");
-            return cookie == null ? null : cookie.Split(';')[0];
+            return AuthCookie(Submit(login, null, "UserName", userName, "Password", password, "LoginButton", "Log In"));
         }
 
-        /// <summary>Runs test data SQL against the test database.</summary>
-        public static void Sql(string sql)
+        /// <summary>The text of a page's title.</summary>
+        public static string Title(SiteResponse page)
         {
-            Host.ToString();
-            using (var connection = new NpgsqlConnection(_connectionString))
-            using (var command = new NpgsqlCommand(sql, connection))
-            {
-                connection.Open();
-                command.ExecuteNonQuery();
-            }
+            return Regex.Match(page.Text, "<title>([^<]*)</title>").Groups[1].Value.Trim();
+        }
+
+        /// <summary>The sign-in cookie that a response sets, or null.</summary>
+        public static string AuthCookie(SiteResponse response)
+        {
+            foreach (KeyValuePair<string, string> header in response.Headers)
+                if (header.Key == "Set-Cookie" && !header.Value.StartsWith("ASP.NET_SessionId"))
+                    return header.Value.Split(';')[0];
+            return null;
         }
 
         public static string SiteDirectory { get; private set; }
@@ -152,8 +151,6 @@ namespace Tests
             string config = Path.Combine(site, "web.config");
             string text = File.ReadAllText(config).Replace("Database=telvatec;", "Database=" + TestDatabase + ";");
             File.WriteAllText(config, text);
-            int start = text.IndexOf("Host=");
-            _connectionString = text.Substring(start, text.IndexOf('"', start) - start);
             SiteDirectory = site;
             return (TestSiteHost)ApplicationHost.CreateApplicationHost(typeof(TestSiteHost), "/", site);
         }
