@@ -191,7 +191,11 @@ namespace SiteServer
                 foreach (string name in request.Headers.AllKeys)
                     headers.Add(new string[] { name, request.Headers[name] });
                 string query = request.Url.Query.TrimStart('?');
-                SiteResponse response = host.Process(request.HttpMethod, Uri.UnescapeDataString(request.Url.AbsolutePath).TrimStart('/'), query, headers.ToArray(), body.ToArray(), port);
+                string path = Uri.UnescapeDataString(request.Url.AbsolutePath).TrimStart('/');
+                // The site's root address serves its default document, as xsp4 does.
+                if (path.Length == 0)
+                    path = "Default.aspx";
+                SiteResponse response = host.Process(request.HttpMethod, path, query, headers.ToArray(), body.ToArray(), port);
 
                 context.Response.StatusCode = response.Status;
                 foreach (KeyValuePair<string, string> header in response.Headers)
