@@ -8,8 +8,8 @@ conn=$(grep -o 'connectionString="Host=[^"]*"' web/web.config)
 value() { echo "$conn" | grep -o "$1=[^;\"]*" | cut -d= -f2; }
 user=$(value Username); password=$(value Password); db=${1:-$(value Database)}
 
-pg_lsclusters -h | while read version cluster rest; do
-    pg_lsclusters -h "$version" "$cluster" | grep -q online || pg_ctlcluster "$version" "$cluster" start
+pg_lsclusters -h | while read version cluster port status rest; do
+    [ "$status" = online ] || pg_ctlcluster "$version" "$cluster" start
 done
 as_postgres() { su postgres -c "$*"; }
 as_postgres "psql -tAc \"SELECT 1 FROM pg_roles WHERE rolname = '$user'\"" | grep -q 1 ||
