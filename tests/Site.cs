@@ -21,23 +21,13 @@ namespace Tests
     {
         public void Run(Action action)
         {
-            Call<object>(null, action);
+            Call<object>(() => { action(); return null; });
         }
 
         public T Call<T>(Func<T> function)
         {
-            return Call<T>(function, null);
-        }
-
-        private T Call<T>(Func<T> function, Action action)
-        {
             HttpContext.Current = new HttpContext(new SimpleWorkerRequest("", "", new StringWriter()));
-            try
-            {
-                if (action != null)
-                    action();
-                return function == null ? default(T) : function();
-            }
+            try { return function(); }
             catch (Exception e) { throw new Exception(e.ToString()); }
             finally { HttpContext.Current = null; }
         }
