@@ -9,11 +9,11 @@ namespace Tests
 {
     public class BlogTests
     {
-        private static int NewPost(string title, DateTime date)
+        private static int NewPost(string title, DateTime date, string author = "ann")
         {
             Post post = new Post();
             post.Title = title;
-            post.Author = "ann";
+            post.Author = author;
             post.Date = date;
             post.Summary = "About " + title;
             post.Url = title.ToLower();
@@ -330,7 +330,8 @@ namespace Tests
             {
                 BlogPage("Blog page");
                 int a = NewPost("Addressed", new DateTime(2150, 7, 1));
-                int b = NewPost("Tagged", new DateTime(2150, 8, 1));
+                int b = NewPost("Tagged", new DateTime(2150, 8, 1), "Bea");
+                NewPost("Linked later", new DateTime(2150, 6, 1));
                 NewCategory("Rewrites", a);
                 TagController.AddTag(new Tag("Sunny"));
                 TagController.InsertTag(TagController.GetTag("sunny").TagId, b);
@@ -338,11 +339,20 @@ namespace Tests
             });
 
             Assert.Equal("Blog page", Site.Title(Site.Request("blog")));
-            Assert.Equal("Blog page", Site.Title(Site.Request("Blog/Author/ann.aspx")));
+            SiteServer.SiteResponse author = Site.Request("Blog/Author/Bea.aspx");
+            Assert.Equal("Blog page", Site.Title(author));
+            Assert.Contains(">Tagged</a></h3>", author.Text);
+            Assert.DoesNotContain(">Addressed</a></h3>", author.Text);
             Assert.Contains("<p>Addressed</p>", Site.Request("blog/post/" + ids[0] + "/addressed.aspx").Text);
             string category = Site.Request("Blog/Category/Rewrites.aspx").Text;
             Assert.Contains(">Addressed</a></h3>", category);
             Assert.DoesNotContain(">Tagged</a></h3>", category);
+            Assert.DoesNotContain(">Linked later</a></h3>", category);
+            Site.Run(() => CategoryController.InsertCategory(CategoryController.GetCategory("Rewrites").CategoryId,
+                PostController.GetPosts().Single(p => p.Title == "Linked later").PostId));
+            category = Site.Request("Blog/Category/Rewrites.aspx").Text;
+            Assert.Contains(">Addressed</a></h3>", category);
+            Assert.Contains(">Linked later</a></h3>", category);
             string tag = Site.Request("blog/tag/sunny.aspx").Text;
             Assert.Contains(">Tagged</a></h3>", tag);
             Assert.DoesNotContain(">Addressed</a></h3>", tag);

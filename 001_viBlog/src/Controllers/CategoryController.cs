@@ -114,8 +114,9 @@ namespace viBlog.Controllers
             viBlogDataProvider.Provider.InsertCategory(CategoryId, PostId);
 
             // Clears every category key, including the per-post lists that PostView uses for
-            // links.
+            // links, and PostController's post lists and counts by category.
             DataCache.DeleteCacheMultiple("viBlogCategor");
+            DataCache.DeleteCacheMultiple("post");
         }
 
         
@@ -123,6 +124,7 @@ namespace viBlog.Controllers
         {
             viBlogDataProvider.Provider.RemoveCategory(CategoryId, PostId);
             DataCache.DeleteCacheMultiple("viBlogCategor");
+            DataCache.DeleteCacheMultiple("post");
         }
 
         

@@ -77,13 +77,14 @@ namespace viBlog.Controllers
         
         /// <summary>
         /// Clears all tag caches, including the counts list, because "viBlogtagsCount" also starts
-        /// with the prefix.
+        /// with the prefix, and PostController's post lists and counts by tag.
         /// </summary>
         public static void InsertTag(int TagId, int PostId)
         {
             viBlogDataProvider.Provider.InsertTag(TagId, PostId);
             
             DataCache.DeleteCacheMultiple("viBlogtags");
+            DataCache.DeleteCacheMultiple("post");
         }
 
          
@@ -92,6 +93,7 @@ namespace viBlog.Controllers
             viBlogDataProvider.Provider.RemoveTag(TagId, PostId);
             
             DataCache.DeleteCacheMultiple("viBlogtags");
+            DataCache.DeleteCacheMultiple("post");
         }
 
         

@@ -5,8 +5,8 @@
 <script runat="server">
     private Post _Post;
 
-    // The rewriter gives PostId, Category, Tag, or Year and Month; without them the module shows
-    // its filter's posts.
+    // The rewriter gives PostId, Category, Tag, Author, or Year and Month; without them the module
+    // shows its filter's posts.
     protected void Page_Init(object sender, EventArgs e)
     {
         int postId, year, month;
@@ -40,6 +40,9 @@
             if (tag != null)
                 posts = PostController.GetPosts(tag, PostController.GetPostsCount(tag));
         }
+        else if (Request.QueryString["Author"] != null)
+            // The rewriter lowercases the name, so it is matched without case.
+            posts = PostController.GetPosts().FindAll(p => string.Equals(p.Author, Request.QueryString["Author"], StringComparison.OrdinalIgnoreCase));
         else if (int.TryParse(Request.QueryString["Year"], out year) && int.TryParse(Request.QueryString["Month"], out month))
             posts = PostController.GetPosts(new DateTime(year, month, 1));
         else
