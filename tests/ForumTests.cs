@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Web.Hosting;
 using viForum.Classes;
 using viForum.Controllers;
 using Xunit;
@@ -205,6 +206,21 @@ namespace Tests
         }
 
         [Fact]
+        public void ForumUsersFollowMemberDeletionFromTheStart()
+        {
+            Site.Run(() =>
+            {
+                SiteTests.NewMember("hugo", null);
+                UserController.AddUser(new User("hugo", 1));
+            });
+            // A second start of the site, where no forum page has been shown yet.
+            TestSiteHost fresh = (TestSiteHost)ApplicationHost.CreateApplicationHost(typeof(TestSiteHost), "/", Site.SiteDirectory);
+            Assert.Equal(200, fresh.Process("GET", "Login.aspx", "", new string[0][], null, 80).Status);
+            fresh.Run(() => System.Web.Security.Membership.DeleteUser("hugo"));
+            Assert.True(fresh.Call(() => UserController.GetUser("hugo") == null));
+        }
+
+        [Fact]
         public void DeletingAnUnknownUserDoesNothing()
         {
             Site.Run(() =>
@@ -281,7 +297,7 @@ namespace Tests
             Site.Submit(editor, cookie, "EditorContent", "My own answer", "Submit", "Post");
             string thread = Site.Request("forum/thread/" + threadId + "/topic.aspx").Text;
             Assert.Contains("<h3>New topic</h3>", thread);
-            Assert.Contains("gwen, ", thread);
+            Assert.Contains("gwen (2 posts), ", thread);
             Assert.Contains("<p>My own answer</p>", thread);
             Assert.Equal(2, Site.Run(() => UserController.GetUser("gwen").PostsCount));
 

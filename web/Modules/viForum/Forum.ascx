@@ -9,8 +9,6 @@
     // the module lists the categories and their forums.
     protected void Page_Init(object sender, EventArgs e)
     {
-        // Its constructor hooks forum users to the deletion of members.
-        new BaseController();
         int.TryParse(Request.QueryString["ForumId"], out _ForumId);
         int.TryParse(Request.QueryString["ThreadId"], out _ThreadId);
         _AddThread = Request.QueryString["AddThread"] == "True";
@@ -67,9 +65,12 @@
         Output.Controls.Add(new LiteralControl(html));
     }
 
+    // The poster's name, with their post count when they have a forum user.
     private void WritePost(string userName, DateTime date, string content)
     {
-        Write("<div class=\"post\"><div class=\"info\">" + HttpUtility.HtmlEncode(userName) + ", " + date.ToString("d MMMM yyyy HH:mm")
+        viForum.Classes.User user = UserController.GetUser(userName);
+        Write("<div class=\"post\"><div class=\"info\">" + HttpUtility.HtmlEncode(userName)
+            + (user == null ? "" : " (" + user.PostsCount + " posts)") + ", " + date.ToString("d MMMM yyyy HH:mm")
             + "</div><p>" + HttpUtility.HtmlEncode(content) + "</p></div>");
     }
 
