@@ -255,7 +255,8 @@ namespace Tests
     
         /// <summary>
         /// A news front page whose module lists a category, a page for the category and for its
-        /// child, a content page, and news in both categories: page ids, then news ids.
+        /// child, a content page, each with the news module, and news in both categories: page
+        /// ids, then news ids.
         /// </summary>
         private static int[] NewsSite(string prefix)
         {
@@ -264,7 +265,8 @@ namespace Tests
             int childPage = SiteTests.NewPage(prefix + " child");
             int content = SiteTests.NewPage(prefix + " content");
             int module = SiteTests.AddModule("viNews", front, "ContentPane", "News");
-            SiteTests.AddModule("viNews", content, "ContentPane", "Item");
+            foreach (int page in new[] { categoryPage, childPage, content })
+                SiteTests.AddModule("viNews", page, "ContentPane", "Item");
             foreach (string key in new[] { "FrontPageId", "ContentPageId" })
             {
                 viNewsDataProvider.Provider.DeleteBaseSetting(key);
@@ -316,6 +318,13 @@ namespace Tests
             string item = Site.Request(url.Substring(url.IndexOf("/news/") + 1)).Text;
             Assert.Contains("<h3>mod match</h3>", item);
             Assert.Contains(", ann</div><p>mod match</p>", item);
+
+            string category = Site.Request("news/modsport.aspx").Text;
+            Assert.Contains(">mod match</a>", category);
+            Assert.DoesNotContain("mod final", category);
+            string child = Site.Request("news/modsport/modtennis.aspx").Text;
+            Assert.Contains(">mod final</a>", child);
+            Assert.DoesNotContain("mod match", child);
         }
     }
 }

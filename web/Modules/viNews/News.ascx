@@ -3,10 +3,11 @@
 <%@ Import Namespace="viNews.Classes" %>
 <%@ Import Namespace="viNews.Controllers" %>
 <script runat="server">
-    // With the rewriter's NewsId, the published item in full; else the module's filter.
+    // With the rewriter's NewsId, the published item in full; with its CategoryId (and
+    // SubCategoryId), that category's news; else the module's filter.
     protected void Page_Init(object sender, EventArgs e)
     {
-        int newsId;
+        int newsId, categoryId;
         if (int.TryParse(Request.QueryString["NewsId"], out newsId))
         {
             News news = NewsController.GetNews(newsId);
@@ -17,7 +18,15 @@
             return;
         }
 
-        List<News> collNews = DataFilterController.GetFilteredData(ModuleId);
+        List<News> collNews = null;
+        if (int.TryParse(Request.QueryString["SubCategoryId"] ?? Request.QueryString["CategoryId"], out categoryId))
+        {
+            Category category = CategoryController.GetCategory(categoryId);
+            if (category != null)
+                collNews = NewsAccessHelper.GetNews(category, NewsAccessHelper.GetNewsCount(category));
+        }
+        else
+            collNews = DataFilterController.GetFilteredData(ModuleId);
         if (collNews == null)
             return;
         Write("<ul class=\"news\">");
