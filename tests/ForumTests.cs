@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using System.Web.Hosting;
 using viForum.Classes;
@@ -213,8 +214,13 @@ namespace Tests
                 SiteTests.NewMember("hugo", null);
                 UserController.AddUser(new User("hugo", 1));
             });
-            // A second start of the site, where no forum page has been shown yet.
-            TestSiteHost fresh = (TestSiteHost)ApplicationHost.CreateApplicationHost(typeof(TestSiteHost), "/", Site.SiteDirectory);
+            // A second start of the site, where no forum page has been shown yet. It runs from its
+            // own copy: two sites over one folder share, and clean, ASP.NET's compiled files.
+            string copy = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fresh-site");
+            if (Directory.Exists(copy))
+                Directory.Delete(copy, true);
+            Site.Copy(Site.SiteDirectory, copy);
+            TestSiteHost fresh = (TestSiteHost)ApplicationHost.CreateApplicationHost(typeof(TestSiteHost), "/", copy);
             Assert.Equal(200, fresh.Process("GET", "Login.aspx", "", new string[0][], null, 80).Status);
             fresh.Run(() => System.Web.Security.Membership.DeleteUser("hugo"));
             Assert.True(fresh.Call(() => UserController.GetUser("hugo") == null));

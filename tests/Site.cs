@@ -145,7 +145,7 @@ namespace Tests
             return (TestSiteHost)ApplicationHost.CreateApplicationHost(typeof(TestSiteHost), "/", site);
         }
 
-        private static void Copy(string from, string to)
+        internal static void Copy(string from, string to)
         {
             Directory.CreateDirectory(to);
             foreach (string file in Directory.GetFiles(from))
