@@ -9,7 +9,7 @@ namespace Tests
 {
     public class BlogTests
     {
-        private static int NewPost(string title, DateTime date, string author = "ann")
+        internal static int NewPost(string title, DateTime date, string author = "ann")
         {
             Post post = new Post();
             post.Title = title;

@@ -302,6 +302,9 @@ namespace Tests
             editor = Site.Request("forum/editor/addreply/" + ids[4] + "/" + threadId + ".aspx", cookie);
             Site.Submit(editor, cookie, "EditorContent", "My own answer", "Submit", "Post");
             string thread = Site.Request("forum/thread/" + threadId + "/topic.aspx").Text;
+            SiteServer.SiteResponse otherHost = Site.Host.Process("GET", "forum/thread/" + threadId + "/topic.aspx", "", new[] { new[] { "Host", "other.example" } }, null, 80);
+            Assert.Contains("http://other.example/Forum/Editor/", otherHost.Text);
+            Assert.Contains("http://127.0.0.1/Forum/Editor/", Site.Request("forum/thread/" + threadId + "/topic.aspx").Text);
             Assert.Contains("<h3>New topic</h3>", thread);
             Assert.Contains("gwen (2 posts), ", thread);
             Assert.Contains("<p>My own answer</p>", thread);

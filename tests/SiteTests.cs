@@ -60,6 +60,7 @@ namespace Tests
             Assert.True(left > 0 && content > left, html);
 
             Assert.Contains("<h2>News here</h2>", Site.Request("default.aspx").Text);
+            Assert.Contains("<p>Kept</p>", Site.Request("Default.aspx?PageId=" + ids[0] + "&PostId=" + Site.Run(() => BlogTests.NewPost("Kept", DateTime.Now))).Text);
         }
 
         [Fact]
@@ -82,6 +83,9 @@ namespace Tests
             Assert.Contains("<li>Orphan module</li>", html);
             Assert.True(html.IndexOf("AdminBar") < html.IndexOf("PaneTitle"));
             Assert.Contains("AdminBarMini", Site.Request("Default.aspx?PageId=" + ids[0], cookie).Text);
+            System.Threading.Tasks.Task<string>[] visits = Enumerable.Range(0, 100).Select(i => System.Threading.Tasks.Task.Run(() =>
+                Site.Request((i % 2 == 0 ? "Designer" : "Default") + ".aspx?PageId=" + ids[0], cookie).Text)).ToArray();
+            Assert.All(visits.Where((visit, i) => i % 2 == 1), visit => Assert.DoesNotContain("dragbox", visit.Result));
 
             string anonymous = Site.Request("Designer.aspx?PageId=" + ids[0]).Text;
             Assert.DoesNotContain("PaneTitle", anonymous);
@@ -115,6 +119,7 @@ namespace Tests
 
             Assert.Empty(Site.Request("image.axd?picture=../web.config").Body);
             Assert.Empty(Site.Request("image.axd?picture=missing.jpg").Body);
+            Assert.Equal(404, Site.Request("image.axd?picture=missing.jpg").Status);
         }
 
         public class HeadPage : Page

@@ -85,7 +85,12 @@ namespace SiteServer
         public override string GetQueryString() { return _Query; }
         public override string GetHttpVerbName() { return _Verb; }
         public override int GetLocalPort() { return _Port; }
-        public override string GetServerName() { return "127.0.0.1"; }
+        // The host the request names, as web servers give it; 127.0.0.1 without one.
+        public override string GetServerName()
+        {
+            string host = GetKnownRequestHeader(HeaderHost);
+            return string.IsNullOrEmpty(host) ? "127.0.0.1" : host.Split(':')[0];
+        }
 
         public override string GetKnownRequestHeader(int index)
         {

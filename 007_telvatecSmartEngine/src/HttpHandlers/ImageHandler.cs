@@ -49,11 +49,11 @@ namespace telvatec.SmartEngine.HttpHandlers
                     else
                         context.Response.ContentType = "image/" + ext;
 
-                    // Any error, such as a missing file, is swallowed and the response is left
-                    // empty.
+                    // Any error, such as a missing file, leaves the response empty with a not-found
+                    // status.
                     context.Response.TransmitFile(file.FullName);
                 }
-                catch { }
+                catch { context.Response.StatusCode = 404; }
             }
         }
         #endregion

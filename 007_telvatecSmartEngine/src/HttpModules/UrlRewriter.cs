@@ -74,11 +74,11 @@ namespace telvatec.SmartEngine.HttpModules
         {
 
             // With no PageId, SiteSettings.FrontPage is used, so a front page of 7 gives root +
-            // "Default.aspx?PageId=7".
+            // "Default.aspx?PageId=7"; the request's other query values are kept.
             if (context.Request.QueryString["PageId"] == null)
-                return root + "Default.aspx?PageId=" + SiteSettings.FrontPage;
+                return root + "Default.aspx?PageId=" + SiteSettings.FrontPage + (context.Request.Url.Query.Length > 0 ? "&" + context.Request.Url.Query.Substring(1) : "");
             else
-                return root + "Default.aspx?PageId=" + context.Request.QueryString["PageId"];
+                return root + "Default.aspx" + context.Request.Url.Query;
         }
 
         /// <summary>
@@ -97,9 +97,9 @@ namespace telvatec.SmartEngine.HttpModules
 
             // Works the same way as HandleDefaultPage, but targets Designer.aspx.
             if(context.Request.QueryString["PageId"] == null)
-                return root + "Designer.aspx?PageId=" + SiteSettings.FrontPage;
+                return root + "Designer.aspx?PageId=" + SiteSettings.FrontPage + (context.Request.Url.Query.Length > 0 ? "&" + context.Request.Url.Query.Substring(1) : "");
             else
-                return root + "Designer.aspx?PageId=" + context.Request.QueryString["PageId"];
+                return root + "Designer.aspx" + context.Request.Url.Query;
         }
     }
 }

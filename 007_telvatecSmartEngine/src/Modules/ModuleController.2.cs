@@ -62,16 +62,17 @@ namespace telvatec.SmartEngine.Modules
         {
             int ModuleId = 0;
             // The provider returns a reader whose first column holds the new module id.
-            IDataReader dr = SmartEngineDataProvider.Provider.AddModule(
+            using (IDataReader dr = SmartEngineDataProvider.Provider.AddModule(
                 module.ModuleInstalledId, module.Title, module.CssClass, module.Width, module.Height,
-                module.PageId, module.Pane, module.PaneOrder, module.CacheTime);
-
-            // Every row is read and the last non-null first column wins; with no rows the method
-            // returns 0.
-            while (dr.Read())
+                module.PageId, module.Pane, module.PaneOrder, module.CacheTime))
             {
-                if (dr[0] != DBNull.Value)
-                    ModuleId = (int)dr[0];
+                // Every row is read and the last non-null first column wins; with no rows the
+                // method returns 0.
+                while (dr.Read())
+                {
+                    if (dr[0] != DBNull.Value)
+                        ModuleId = (int)dr[0];
+                }
             }
             // Clears every cache entry matched by "Module", which covers both the per-page list
             // keys and the single-module keys.
@@ -186,20 +187,26 @@ namespace telvatec.SmartEngine.Modules
         /// <returns></returns>
         private static ModuleInfo FillModule(IDataReader dr)
         {
-            // Only the first row is used; any later rows are ignored.
-            if (dr.Read())
+            // Only the first row is used; any later rows are ignored. The reader is closed here.
+            using (dr)
             {
-                return ActualRead(dr);
+                if (dr.Read())
+                {
+                    return ActualRead(dr);
+                }
+                return null;
             }
-            return null;
         }
 
         private static List<ModuleInfo> FillModules(IDataReader dr)
         {
             List<ModuleInfo> Modules = new List<ModuleInfo>();
-            while (dr.Read())
+            using (dr)
             {
-                Modules.Add(ActualRead(dr));
+                while (dr.Read())
+                {
+                    Modules.Add(ActualRead(dr));
+                }
             }
             return Modules;
         }
@@ -261,18 +268,20 @@ namespace telvatec.SmartEngine.Modules
         public static Hashtable GetModulePrivateSettings(int ModuleId)
         {
             Hashtable Settings = new Hashtable();
-            IDataReader dr = SmartEngineDataProvider.Provider.GetModulePrivateSettings(ModuleId);
-            while (dr.Read())
+            using (IDataReader dr = SmartEngineDataProvider.Provider.GetModulePrivateSettings(ModuleId))
             {
-                // A null value is stored as an empty string, so every key returned by the query is
-                // present in the table.
-                if (!dr.IsDBNull(1))
+                while (dr.Read())
                 {
-                    // A repeated key overwrites the earlier one, so the last row wins.
-                    Settings[dr.GetString(0)] = dr.GetString(1);
+                    // A null value is stored as an empty string, so every key returned by the query
+                    // is present in the table.
+                    if (!dr.IsDBNull(1))
+                    {
+                        // A repeated key overwrites the earlier one, so the last row wins.
+                        Settings[dr.GetString(0)] = dr.GetString(1);
+                    }
+                    else
+                        Settings[dr.GetString(0)] = "";
                 }
-                else
-                    Settings[dr.GetString(0)] = "";
             }
             return Settings;
         }

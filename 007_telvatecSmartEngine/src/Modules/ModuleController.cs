@@ -17,13 +17,15 @@ namespace telvatec.SmartEngine.Modules
         #region CRUD Methods
         public static int AddModule(int ModuleInstalledId, string Title, string CssClass, int Width, int Height, int PageId, string Pane, int PaneOrder, int CacheTime)
         {
-            IDataReader dataReader = SmartEngineDataProvider.Provider.AddModule(ModuleInstalledId, Title, CssClass, Width, Height, PageId, Pane, PaneOrder, CacheTime);
             int NewId = 0;
-            while (dataReader.Read())
+            using (IDataReader dataReader = SmartEngineDataProvider.Provider.AddModule(ModuleInstalledId, Title, CssClass, Width, Height, PageId, Pane, PaneOrder, CacheTime))
             {
+                while (dataReader.Read())
+                {
 
-                if (dataReader[0] != DBNull.Value)
-                    NewId = (int)dataReader[0];
+                    if (dataReader[0] != DBNull.Value)
+                        NewId = (int)dataReader[0];
+                }
             }
 
             // Clears both the all-modules list and the per-page lists, because both keys start

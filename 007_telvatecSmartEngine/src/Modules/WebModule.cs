@@ -13,7 +13,7 @@ namespace telvatec.SmartEngine.Modules
 {
     /// <summary>
     /// Base control for page modules; renders either a plain wrapper or a draggable designer box
-    /// depending on the shared static mode.
+    /// depending on the request's mode.
     /// </summary>
     public class WebModule : BaseModule
     {
@@ -29,8 +29,7 @@ namespace telvatec.SmartEngine.Modules
         {
 
 
-            // The mode is a static shared by all requests, so it reflects whichever request last
-            // set it.
+            // The mode is the one this request's page set.
             if (WebPageController.CURRENT_MODE == WebPageController.MODES.DESIGNER)
             {
                 writer.Write(DesignModeRender());

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic; 
 using System.Threading;
+using System.Web;
  
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -15,13 +16,12 @@ namespace telvatec.SmartEngine.Modules
     public class WebPageController
     {
         /// <summary>
-        /// Static, so it is shared across every concurrent request rather than held per request.
+        /// Held in the current request's items, so each request has its own mode; USER until set.
         /// </summary>
-        private static MODES _CURRENT_MODE;
         public static MODES CURRENT_MODE
         {
-            get { return WebPageController._CURRENT_MODE; }
-            set { WebPageController._CURRENT_MODE = value; }
+            get { object mode = HttpContext.Current.Items["telvatec_CurrentMode"]; return mode == null ? MODES.USER : (MODES)mode; }
+            set { HttpContext.Current.Items["telvatec_CurrentMode"] = value; }
         }
 
 

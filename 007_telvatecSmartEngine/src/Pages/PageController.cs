@@ -18,12 +18,14 @@ namespace telvatec.SmartEngine.Pages
         public static int AddPage(PageInfo Page)
         {
             // The last non-null first-column value read becomes the id; 0 means none was returned.
-            IDataReader dr = SmartEngineDataProvider.Provider.AddPage(Page.Name, Page.Title);
             int PageId = 0;
-            while (dr.Read())
+            using (IDataReader dr = SmartEngineDataProvider.Provider.AddPage(Page.Name, Page.Title))
             {
-                if (dr[0] != DBNull.Value)
-                    PageId = (int)dr[0];
+                while (dr.Read())
+                {
+                    if (dr[0] != DBNull.Value)
+                        PageId = (int)dr[0];
+                }
             }
 
             DataCache.DeleteCacheMultiple("page");
@@ -81,9 +83,12 @@ namespace telvatec.SmartEngine.Pages
         private static List<PageInfo> FillPages(IDataReader dr)
         {
             List<PageInfo> list = new List<PageInfo>();
-            while (dr.Read())
+            using (dr)
             {
-                list.Add(ActualRead(dr));
+                while (dr.Read())
+                {
+                    list.Add(ActualRead(dr));
+                }
             }
             return list;
         }

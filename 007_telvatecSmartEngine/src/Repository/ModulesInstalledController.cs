@@ -41,21 +41,25 @@ namespace telvatec.SmartEngine.Repository
         }
 
         /// <summary>
-        /// NULL columns leave the matching property at its default, 0 or null.
+        /// NULL columns leave the matching property at its default, 0 or null. The reader is
+        /// closed here.
         /// </summary>
         private static List<ModuleInstalled> FillInstalledModules(IDataReader dr)
         {
             List<ModuleInstalled> list = new List<ModuleInstalled>();
-            while (dr.Read())
+            using (dr)
             {
-                ModuleInstalled current = new ModuleInstalled();
-                if (dr["ModuleInstalledId"] != DBNull.Value) current.ModuleInstalledId = (int)dr["ModuleInstalledId"];
-                if (dr["Package"] != DBNull.Value) current.Package = (string)dr["Package"];
-                if (dr["Name"] != DBNull.Value) current.Name = (string)dr["Name"];
-                if (dr["ModuleUrl"] != DBNull.Value) current.ModuleUrl = (string)dr["ModuleUrl"];
-                if (dr["ModuleSettingsUrl"] != DBNull.Value) current.ModuleSettingsUrl = (string)dr["ModuleSettingsUrl"];
+                while (dr.Read())
+                {
+                    ModuleInstalled current = new ModuleInstalled();
+                    if (dr["ModuleInstalledId"] != DBNull.Value) current.ModuleInstalledId = (int)dr["ModuleInstalledId"];
+                    if (dr["Package"] != DBNull.Value) current.Package = (string)dr["Package"];
+                    if (dr["Name"] != DBNull.Value) current.Name = (string)dr["Name"];
+                    if (dr["ModuleUrl"] != DBNull.Value) current.ModuleUrl = (string)dr["ModuleUrl"];
+                    if (dr["ModuleSettingsUrl"] != DBNull.Value) current.ModuleSettingsUrl = (string)dr["ModuleSettingsUrl"];
 
-                list.Add(current);
+                    list.Add(current);
+                }
             }
             return list;
         }

@@ -17,7 +17,6 @@ namespace telvatec.SmartEngine.Site
         /// The key starts with "site", so DeleteCacheMultiple("site") removes it.
         /// </summary>
         public const string KEY_SITE_SETTINGS = "siteSettings";
-        private static Hashtable _Settings;
 
         /// <summary>
         /// This property is used to get/set the front page
@@ -78,22 +77,24 @@ namespace telvatec.SmartEngine.Site
 
             get
             {
-                // Always reads again from the cache, so the static field only holds the latest
-                // result.
-                _Settings = (Hashtable)DataCache.GetCache(KEY_SITE_SETTINGS);
+                // Always reads again from the cache; each call fills its own table, so concurrent
+                // reloads do not share one.
+                Hashtable _Settings = (Hashtable)DataCache.GetCache(KEY_SITE_SETTINGS);
                 if (_Settings == null)
                 {
                     _Settings = new Hashtable();
-                    IDataReader dr = SmartEngineDataProvider.Provider.GetSiteSettings();
-                    while (dr.Read())
+                    using (IDataReader dr = SmartEngineDataProvider.Provider.GetSiteSettings())
                     {
-                        // Rows without a name are skipped.
-                        if (dr["SettingName"] != DBNull.Value)
+                        while (dr.Read())
                         {
-                            if (dr["SettingValue"] != DBNull.Value)
-                                _Settings[(string)dr["SettingName"]] = (string)dr["SettingValue"];
-                            else
-                                _Settings[(string)dr["SettingName"]] = "";
+                            // Rows without a name are skipped.
+                            if (dr["SettingName"] != DBNull.Value)
+                            {
+                                if (dr["SettingValue"] != DBNull.Value)
+                                    _Settings[(string)dr["SettingName"]] = (string)dr["SettingValue"];
+                                else
+                                    _Settings[(string)dr["SettingName"]] = "";
+                            }
                         }
                     }
                     // Stored with no expiry time, so the entry lives until AddSetting or

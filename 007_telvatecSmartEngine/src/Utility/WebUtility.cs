@@ -31,18 +31,12 @@ namespace telvatec.SmartEngine.Utility
      
         }
         /// <summary>
-        /// Scheme, host and port are taken from whichever request first misses the cache, and that
-        /// value is then reused for all later requests.
+        /// Scheme, host and port are taken from the current request, so one request's host is
+        /// never handed to another.
         /// </summary>
         public static string GetWebRoot()
         {
-            string url = (string)DataCache.GetCache("telvatec_WebRoot");
-            if (url == null)
-            {
-                url = System.Web.HttpContext.Current.Request.Url.GetLeftPart(UriPartial.Authority) + GetRelativeWebRoot();
-                DataCache.SetCache("telvatec_WebRoot", url);
-            }
-            return url;
+            return System.Web.HttpContext.Current.Request.Url.GetLeftPart(UriPartial.Authority) + GetRelativeWebRoot();
         }
      
         /// <summary>
