@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
+using System.Text.RegularExpressions;
 
 using telvatec.SmartEngine.Providers;
 
@@ -128,12 +129,15 @@ namespace telvatec.SmartEngine
 
     public override bool ExecuteScript(string script)
     {
-      //execute the SQL script
-      string[] arrSQL = script.Split(new string[] { "GO" }, StringSplitOptions.RemoveEmptyEntries);
+      //execute the SQL script, batch by batch between lines that hold only GO
+      string[] arrSQL = Regex.Split(script, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase);
+      bool succeeded = true;
       SqlConnection connection = new SqlConnection(ConnectionString);
       connection.Open();
       foreach (string strSQL in arrSQL)
       {
+        if (strSQL.Trim().Length == 0)
+          continue;
         try
         {
           SqlCommand command = new SqlCommand(strSQL, connection);
@@ -142,12 +146,13 @@ namespace telvatec.SmartEngine
         }
         catch
         {
-          //some error occurred, but we just continue - simply discard the error
+          //some error occurred: we continue with the next batch, and report false at the end
+          succeeded = false;
         }
       }
       connection.Close();
 
-      return true;
+      return succeeded;
     }
     #endregion
   }

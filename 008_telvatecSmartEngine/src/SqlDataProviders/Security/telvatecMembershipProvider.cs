@@ -233,13 +233,17 @@ namespace telvatec.SmartEngine.SqlDataProviders.Security
     #region Helper functions
 
 
+    // Each Fill helper closes the reader it is given.
     private MembershipUser FillMembershipUser(IDataReader dr)
     {
-      while (dr.Read())
+      using (dr)
       {
-        return ActualRead(dr);
+        while (dr.Read())
+        {
+          return ActualRead(dr);
+        }
+        return null;
       }
-      return null;
 
     }
 
@@ -247,9 +251,12 @@ namespace telvatec.SmartEngine.SqlDataProviders.Security
     {
       MembershipUserCollection users = new MembershipUserCollection();
       
-      while (dr.Read())
+      using (dr)
       {
-        users.Add(ActualRead(dr));
+        while (dr.Read())
+        {
+          users.Add(ActualRead(dr));
+        }
       }
       
       return users;
@@ -274,9 +281,12 @@ namespace telvatec.SmartEngine.SqlDataProviders.Security
     private string FillString(IDataReader dr)
     {
       string result = "";
-      while (dr.Read())
+      using (dr)
       {
-        if (dr[0] != DBNull.Value) result = (string)dr[0];
+        while (dr.Read())
+        {
+          if (dr[0] != DBNull.Value) result = (string)dr[0];
+        }
       }
       return result;
     }

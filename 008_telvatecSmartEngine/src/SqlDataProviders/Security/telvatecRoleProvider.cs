@@ -128,9 +128,12 @@ namespace telvatec.SmartEngine.SqlDataProviders.Security
     static private List<string> FillRoles(IDataReader dr)
     {
       List<string> roles = new List<string>();
-      while (dr.Read())
+      using (dr)
       {
-        if (dr["RoleName"] != DBNull.Value) roles.Add((string)dr["RoleName"]);
+        while (dr.Read())
+        {
+          if (dr["RoleName"] != DBNull.Value) roles.Add((string)dr["RoleName"]);
+        }
       }
       return roles;
     }
