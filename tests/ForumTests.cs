@@ -1,7 +1,5 @@
 using System;
-using System.IO;
 using System.Linq;
-using System.Web.Hosting;
 using viForum.Classes;
 using viForum.Controllers;
 using Xunit;
@@ -133,10 +131,11 @@ namespace Tests
                 Assert.Equal(2, ThreadController.GetThreadCount(forum.ForumId));
                 Assert.Equal(newer, ThreadController.GetLatestThread(forum.ForumId).ThreadId);
 
-                thread.Title = "Oldest";
+                thread.Title = "Oldest? #1/2";
                 thread.Date = new DateTime(2100, 2, 3);
                 ThreadController.UpdateThread(thread);
-                Assert.Equal("Oldest", ThreadController.GetThread(older).Title);
+                Assert.Equal("Oldest? #1/2", ThreadController.GetThread(older).Title);
+                Assert.EndsWith("/Forum/Thread/" + older + "/Oldest%3F%20%231%2F2.aspx", ThreadController.GetThread(older).Url);
                 Assert.Equal(older, ThreadController.GetLatestThread(forum.ForumId).ThreadId);
 
                 ThreadController.DeleteThread(newer);
@@ -214,13 +213,8 @@ namespace Tests
                 SiteTests.NewMember("hugo", null);
                 UserController.AddUser(new User("hugo", 1));
             });
-            // A second start of the site, where no forum page has been shown yet. It runs from its
-            // own copy: two sites over one folder share, and clean, ASP.NET's compiled files.
-            string copy = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "fresh-site");
-            if (Directory.Exists(copy))
-                Directory.Delete(copy, true);
-            Site.Copy(Site.SiteDirectory, copy);
-            TestSiteHost fresh = (TestSiteHost)ApplicationHost.CreateApplicationHost(typeof(TestSiteHost), "/", copy);
+            // A second start of the site, where no forum page has been shown yet.
+            TestSiteHost fresh = Site.StartCopy("fresh-site", "/");
             Assert.Equal(200, fresh.Process("GET", "Login.aspx", "", new string[0][], null, 80).Status);
             fresh.Run(() => System.Web.Security.Membership.DeleteUser("hugo"));
             Assert.True(fresh.Call(() => UserController.GetUser("hugo") == null));

@@ -145,7 +145,21 @@ namespace Tests
             return (TestSiteHost)ApplicationHost.CreateApplicationHost(typeof(TestSiteHost), "/", site);
         }
 
-        internal static void Copy(string from, string to)
+        /// <summary>
+        /// Starts the test site once more, under the virtual path given, from its own copy: two
+        /// sites over one folder share, and clean, ASP.NET's compiled files.
+        /// </summary>
+        public static TestSiteHost StartCopy(string name, string virtualPath)
+        {
+            string copy = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, name);
+            if (Directory.Exists(copy))
+                Directory.Delete(copy, true);
+            Run(() => { });
+            Copy(SiteDirectory, copy);
+            return (TestSiteHost)ApplicationHost.CreateApplicationHost(typeof(TestSiteHost), virtualPath, copy);
+        }
+
+        private static void Copy(string from, string to)
         {
             Directory.CreateDirectory(to);
             foreach (string file in Directory.GetFiles(from))

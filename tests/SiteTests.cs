@@ -96,6 +96,14 @@ namespace Tests
         }
 
         [Fact]
+        public void RewritersLeaveThePathOfTheSiteFolderAlone()
+        {
+            TestSiteHost folder = Site.StartCopy("folder-site", "/site");
+            Assert.Equal(200, folder.Process("GET", "site/Login.aspx", "", new string[0][], null, 80).Status);
+            Assert.NotEqual(500, folder.Process("GET", "site", "", new string[0][], null, 80).Status);
+        }
+
+        [Fact]
         public void SignInChecksThePassword()
         {
             Site.Run(() => NewMember("finn", null));

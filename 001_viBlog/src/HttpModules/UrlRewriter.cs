@@ -45,7 +45,10 @@ namespace viBlog.HttpModules
         {
             string vpath = WebRoots.GetRelativeWebRoot();
             // Assumes the path starts with the relative web root; for example, root "/site/" with
-            // "/site/blog/post/12/x.aspx" leaves "blog/post/12/x.aspx".
+            // "/site/blog/post/12/x.aspx" leaves "blog/post/12/x.aspx". A shorter path is left as
+            // it is.
+            if (url.Length < vpath.Length)
+                return url;
             string fullpath = url.Remove(0, vpath.Length);
 
             string[] parts = fullpath.Split('/');

@@ -38,7 +38,6 @@ namespace viForum.Controllers
         public const string KEY_FORUM_SETTINGS = "vf_settings";
         #endregion
         #region Fields
-        private static Hashtable _Settings;
 
         
         #endregion
@@ -169,24 +168,27 @@ namespace viForum.Controllers
         {
             get
             {
-                _Settings = (Hashtable) DataCache.GetCache(KEY_FORUM_SETTINGS);
+                // Each call fills its own table, so concurrent reloads do not share one.
+                Hashtable _Settings = (Hashtable) DataCache.GetCache(KEY_FORUM_SETTINGS);
                 
                 if ( _Settings == null )
                 {
                     // build hash table from the data reader
                     _Settings = new Hashtable();
 
-                    IDataReader reader = Providers.viForumDataProvider.Provider.GetForumSettings();
-                    while ( reader.Read() )
+                    using (IDataReader reader = Providers.viForumDataProvider.Provider.GetForumSettings())
                     {
-                        // Rows without a name are skipped. For duplicate names, the last row read
-                        // wins.
-                        if ( reader["SettingName"] != DBNull.Value )
+                        while ( reader.Read() )
                         {
-                            if (reader["SettingValue"] != DBNull.Value)
-                                _Settings[(string)reader["SettingName"]] = (string)reader["SettingValue"];
-                            else
-                                _Settings[(string)reader["SettingName"]] = "";                           
+                            // Rows without a name are skipped. For duplicate names, the last row
+                            // read wins.
+                            if ( reader["SettingName"] != DBNull.Value )
+                            {
+                                if (reader["SettingValue"] != DBNull.Value)
+                                    _Settings[(string)reader["SettingName"]] = (string)reader["SettingValue"];
+                                else
+                                    _Settings[(string)reader["SettingName"]] = "";                           
+                            }
                         }
                     }
 

@@ -91,14 +91,15 @@ namespace viForum.Controllers
             // value and is not treated as a miss.
             if (DataCache.GetCache(cacheKey) == null)
             {
-                IDataReader dr = viForumDataProvider.Provider.GetPostCount(ForumId);
                 int Count = 0;
-
-                while (dr.Read())
+                using (IDataReader dr = viForumDataProvider.Provider.GetPostCount(ForumId))
                 {
-                    // Only the first column is read; if several rows come back, the last non-NULL
-                    // one wins.
-                    if (dr[0] != DBNull.Value) Count = (int)dr[0];
+                    while (dr.Read())
+                    {
+                        // Only the first column is read; if several rows come back, the last non-NULL
+                        // one wins.
+                        if (dr[0] != DBNull.Value) Count = (int)dr[0];
+                    }
                 }
 
                 DataCache.SetCache(cacheKey, Count);
@@ -111,7 +112,7 @@ namespace viForum.Controllers
 
         /// <summary>
         /// Builds a page address such as separator + "/12/General.aspx" for forum 12 titled
-        /// "General"; the title is used unescaped.
+        /// "General"; the title is escaped as one path segment.
         /// </summary>
         private static string GenerateUrl(Forum forum)
         {
@@ -122,7 +123,7 @@ namespace viForum.Controllers
             {
                 string forumid = forum.ForumId.ToString();
                 string forumtitle = forum.Title;
-                url = BaseController.viForumUrlSeparator + "/" + forumid + "/" + forumtitle + ".aspx";
+                url = BaseController.viForumUrlSeparator + "/" + forumid + "/" + Uri.EscapeDataString(forumtitle ?? "") + ".aspx";
                 // Unlike the other entries here, the address expires after 20 minutes.
                 DataCache.SetCache(cacheKey, url, new TimeSpan(0, 20, 0));
             }
@@ -133,9 +134,12 @@ namespace viForum.Controllers
         private static List<Forum> FillForums(IDataReader dr)
         {
             List<Forum> forums = new List<Forum>();
-            while (dr.Read())
+            using (dr)
             {
-                forums.Add(ActualRead(dr));
+                while (dr.Read())
+                {
+                    forums.Add(ActualRead(dr));
+                }
             }
             return forums;
         }

@@ -22,13 +22,15 @@ namespace viForum.Controllers
 
         public static int AddReply(Reply reply)
         {
-            IDataReader dr = viForumDataProvider.Provider.AddReply(reply.ThreadId, reply.UserName, reply.Date, reply.Content);
             int ReplyId =0;
-            while (dr.Read())
+            using (IDataReader dr = viForumDataProvider.Provider.AddReply(reply.ThreadId, reply.UserName, reply.Date, reply.Content))
             {
-                // The provider is expected to return the new id in the first column; 0 is returned
-                // if no row or a NULL comes back.
-                if (dr[0] != DBNull.Value) ReplyId = (int)dr[0];
+                while (dr.Read())
+                {
+                    // The provider is expected to return the new id in the first column; 0 is returned
+                    // if no row or a NULL comes back.
+                    if (dr[0] != DBNull.Value) ReplyId = (int)dr[0];
+                }
             }
 
             // Clears the whole module cache, including thread and forum entries.
@@ -79,12 +81,13 @@ namespace viForum.Controllers
             string cacheKey = string.Format(KEY_REPLIES_COUNT_BY_THREAD, ThreadId);
             if (DataCache.GetCache(cacheKey) == null)
             {
-                IDataReader dr = viForumDataProvider.Provider.GetRepliesCount(ThreadId);
                 int Count = 0;
-
-                while (dr.Read())
+                using (IDataReader dr = viForumDataProvider.Provider.GetRepliesCount(ThreadId))
                 {
-                    if (dr[0] != DBNull.Value) Count = (int)dr[0];
+                    while (dr.Read())
+                    {
+                        if (dr[0] != DBNull.Value) Count = (int)dr[0];
+                    }
                 }
 
                 DataCache.SetCache(cacheKey, Count);
@@ -112,19 +115,25 @@ namespace viForum.Controllers
         /// </summary>
         private static Reply FillReply(IDataReader dr)
         {
-            while (dr.Read())
+            using (dr)
             {
-                return ActualRead(dr);
+                while (dr.Read())
+                {
+                    return ActualRead(dr);
+                }
+                return null;
             }
-            return null;
         }
 
         private static List<Reply> FillReplies(IDataReader dr)
         {
             List<Reply> replies = new List<Reply>();
-            while (dr.Read())
+            using (dr)
             {
-                replies.Add(ActualRead(dr));
+                while (dr.Read())
+                {
+                    replies.Add(ActualRead(dr));
+                }
             }
             return replies;
         }

@@ -29,12 +29,13 @@ namespace viForum.Controllers
         {
             // The new id is read from the first column of the returned rows; 0 means none came
             // back.
-            IDataReader dr = viForumDataProvider.Provider.AddThread(thread.ForumId, thread.UserName, thread.Title, thread.Date, thread.Content);
-
             int ThreadId = 0;
-            while (dr.Read())
+            using (IDataReader dr = viForumDataProvider.Provider.AddThread(thread.ForumId, thread.UserName, thread.Title, thread.Date, thread.Content))
             {
-                if (dr[0] != DBNull.Value) ThreadId = (int)dr[0];
+                while (dr.Read())
+                {
+                    if (dr[0] != DBNull.Value) ThreadId = (int)dr[0];
+                }
             }
 
             // Clears every "vf" key because a new thread changes forum counts, latest lists and
@@ -87,12 +88,13 @@ namespace viForum.Controllers
             string cacheKey = string.Format(KEY_THREAD_COUNT_BY_FORUM, ForumId);
             if (DataCache.GetCache(cacheKey) == null)
             {
-                IDataReader dr = viForumDataProvider.Provider.GetThreadCount(ForumId);
                 int Count = 0;
-
-                while (dr.Read())
+                using (IDataReader dr = viForumDataProvider.Provider.GetThreadCount(ForumId))
                 {
-                    if (dr[0] != DBNull.Value) Count = (int)dr[0];
+                    while (dr.Read())
+                    {
+                        if (dr[0] != DBNull.Value) Count = (int)dr[0];
+                    }
                 }
 
                 DataCache.SetCache(cacheKey, Count);
@@ -139,8 +141,8 @@ namespace viForum.Controllers
                 string threadid = thread.ThreadId.ToString();
                 string threadtitle = thread.Title;
                 // For thread 7 titled "Hello" the address is separator + "/Thread/7/Hello.aspx";
-                // the title is used unescaped.
-                url = BaseController.viForumUrlSeparator + "/Thread/" + threadid + "/" + threadtitle + ".aspx";
+                // the title is escaped as one path segment.
+                url = BaseController.viForumUrlSeparator + "/Thread/" + threadid + "/" + Uri.EscapeDataString(threadtitle ?? "") + ".aspx";
                 // Expires after 20 minutes, separately from the unlimited lifetime of the list
                 // entries.
                 DataCache.SetCache(cacheKey, url, new TimeSpan(0, 20, 0));
@@ -151,19 +153,25 @@ namespace viForum.Controllers
         #region Filling the object
         private static Thread FillThread(IDataReader dr)
         {
-            while (dr.Read())
+            using (dr)
             {
-                return ActualRead(dr);
+                while (dr.Read())
+                {
+                    return ActualRead(dr);
+                }
+                return null;
             }
-            return null;
         }
 
         private static List<Thread> FillThreads(IDataReader dr)
         {
             List<Thread> threads = new List<Thread>();
-            while (dr.Read())
+            using (dr)
             {
-                threads.Add(ActualRead(dr));
+                while (dr.Read())
+                {
+                    threads.Add(ActualRead(dr));
+                }
             }
             return threads;
         }

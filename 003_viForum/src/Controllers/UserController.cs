@@ -39,11 +39,14 @@ namespace viForum.Controllers
 
         private static User FillUser(IDataReader dr)
         {
-            while (dr.Read())
+            using (dr)
             {
-                return ActualRead(dr);
+                while (dr.Read())
+                {
+                    return ActualRead(dr);
+                }
+                return null;
             }
-            return null;
         }
 
 

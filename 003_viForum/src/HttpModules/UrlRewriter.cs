@@ -38,8 +38,10 @@ namespace viForum.HttpModules
         {
             string webRootRelativePath = WebRoots.GetRelativeWebRoot();
            
-            // Assumes every request path begins with the relative web root. A shorter path makes
-            // Remove throw.
+            // Assumes every request path begins with the relative web root; a shorter path, such as
+            // the application folder without its slash, is left as it is.
+            if (url.Length < webRootRelativePath.Length)
+                return url;
             string relativeUrl = url.Remove(0, webRootRelativePath.Length);
             
             string[] urlParts = relativeUrl.Split('/');

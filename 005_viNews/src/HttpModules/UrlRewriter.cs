@@ -48,8 +48,10 @@ namespace viNews.HttpModules
 
             String webRoot = WebRoots.GetRelativeWebRoot();
 
-            // Assumes the lowered path starts with the relative web root; a shorter path makes
-            // Remove throw.
+            // Assumes the lowered path starts with the relative web root; a shorter path is left
+            // as it is.
+            if (url.Length < webRoot.Length)
+                return url;
             String absoluteURI = url.Remove(0, webRoot.Length);
 
             String[] arr = absoluteURI.Split('/');

@@ -39,7 +39,9 @@ namespace telvatec.SmartEngine.HttpModules
         private string HandleURL(string url, HttpContext context)
         { 
             string root = WebRoots.GetRelativeWebRoot();
-            // Assumes the path starts with the relative web root, and throws when it is shorter.
+            // Assumes the path starts with the relative web root; a shorter path is left as it is.
+            if (url.Length < root.Length)
+                return url;
             string rel = url.Remove(0, root.Length);
 
             // Only the first segment after the root is checked; "sub/default.aspx" is not matched.
