@@ -221,11 +221,13 @@ namespace Tests
                 NewFilter(80002, DataFilterController.FILTER.LATEST_BY_TAG, tag.TagId.ToString(), 2);
                 Assert.Equal(new[] { c, b }, Ids(DataFilterController.GetFilteredData(80002)));
                 Assert.Equal(new[] { a }, Ids(DataFilterController.GetFilteredData(80002, 1)));
+                Assert.Null(DataFilterController.GetFilteredData(80002, 3));
 
                 NewFilter(80003, DataFilterController.FILTER.NEWS_LIST, a + "," + c + "," + b, 2);
                 Assert.Equal(new[] { a, c }, Ids(DataFilterController.GetFilteredData(80003)));
                 Assert.Equal(1, DataFilterController.GetFilteredDataPagesCount(80003));
                 Assert.Equal(new[] { b }, Ids(DataFilterController.GetFilteredData(80003, 1)));
+                Assert.Null(DataFilterController.GetFilteredData(80003, 3));
 
                 NewFilter(80004, DataFilterController.FILTER.NEWS_LIST, a.ToString(), 0);
                 Assert.Null(DataFilterController.GetFilteredData(80004));

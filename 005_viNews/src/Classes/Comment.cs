@@ -68,7 +68,7 @@ namespace viNews.Classes
                     return null;
 
                 // allow only http based websites
-                if (_Website.ToLower().StartsWith("http://"))
+                if (_Website.ToLower().StartsWith("http://") || _Website.ToLower().StartsWith("https://"))
                     return _Website;
                 else
                     return "http://" + _Website;

@@ -42,15 +42,17 @@ namespace viNews.Controllers
                 if (_Settings == null)
                 {
                     _Settings = new Hashtable();
-                    IDataReader reader = viNewsDataProvider.Provider.GetBaseSettings();
-                    while (reader.Read())
+                    using (IDataReader reader = viNewsDataProvider.Provider.GetBaseSettings())
                     {
-                        if (reader["SettingName"] != DBNull.Value)
+                        while (reader.Read())
                         {
-                            if (reader["SettingValue"] != DBNull.Value)
-                                _Settings[(string)reader["SettingName"]] = (string)reader["SettingValue"];
-                            else
-                                _Settings[(string)reader["SettingName"]] = "";
+                            if (reader["SettingName"] != DBNull.Value)
+                            {
+                                if (reader["SettingValue"] != DBNull.Value)
+                                    _Settings[(string)reader["SettingName"]] = (string)reader["SettingValue"];
+                                else
+                                    _Settings[(string)reader["SettingName"]] = "";
+                            }
                         }
                     }
                     DataCache.SetCache(KEY_BASE_SETTINGS, _Settings);

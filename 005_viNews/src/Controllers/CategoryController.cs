@@ -64,9 +64,12 @@ namespace viNews.Controllers
         private static List<Category> FillCategories(IDataReader dr)
         {
             List<Category> categories = new List<Category>();
-            while (dr.Read())
+            using (dr)
             {
-                categories.Add(ActualRead(dr));
+                while (dr.Read())
+                {
+                    categories.Add(ActualRead(dr));
+                }
             }
             return categories;
         }

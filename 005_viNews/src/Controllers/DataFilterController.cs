@@ -158,13 +158,14 @@ namespace viNews.Controllers
             // register ModuleDeleted event
             // This makes sure this event is registered only once
             // when this method is accessed for first time
-            if (!bEventRegistered)
+            lock (EventLock)
             {
-                // The flag check and set are not locked, so two first requests at once can
-                // subscribe the handler twice.
-                ModuleController.ModuleDeleted +=
-                    new System.EventHandler<System.EventArgs>(DeleteDataFilters);
-                bEventRegistered = true;
+                if (!bEventRegistered)
+                {
+                    ModuleController.ModuleDeleted +=
+                        new System.EventHandler<System.EventArgs>(DeleteDataFilters);
+                    bEventRegistered = true;
+                }
             }
 
             DataFilter filter = GetFilter(ModuleId);
@@ -420,7 +421,10 @@ namespace viNews.Controllers
                         collNews = NewsAccessHelper.GetNews(ItemsToBeFetched);
 
                         // we might fetch less news then what the pages says
-                        // hence check here also so it doesnt throw exception
+                        // hence check here also so it doesnt throw exception;
+                        // a page that starts past the news fetched gives null
+                        if (collNews.Count < ItemsNeeded)
+                            return null;
                         if (collNews.Count < ItemsToBeFetched)
                             return collNews.GetRange(
                                     (filter.ItemsCount * PageNo),
@@ -434,8 +438,6 @@ namespace viNews.Controllers
                     }
                     return null;
 
-                // With no page bound here, a PageNo past the data makes the short-fetch slice
-                // start beyond the list and GetRange throws.
                 case FILTER.LATEST_BY_CATEGORY:
                     if (!int.TryParse(filter.Data, out temp))
                         return null;
@@ -456,7 +458,10 @@ namespace viNews.Controllers
                                 (category, ItemsToBeFetched);
 
                     // we might fetch less news then what the pages says
-                    // hence check here also so it doesnt throw exception
+                    // hence check here also so it doesnt throw exception;
+                    // a page that starts past the news fetched gives null
+                    if (collNews.Count < ItemsNeeded)
+                        return null;
                     if (collNews.Count < ItemsToBeFetched)
                         return collNews.GetRange
                                 (
@@ -491,7 +496,10 @@ namespace viNews.Controllers
                                 (tag, ItemsToBeFetched);
 
                     // we might fetch less news then what the pages says
-                    // hence check here also so it doesnt throw exception
+                    // hence check here also so it doesnt throw exception;
+                    // a page that starts past the news fetched gives null
+                    if (collNews.Count < ItemsNeeded)
+                        return null;
                     if (collNews.Count < ItemsToBeFetched)
                         return collNews.GetRange
                                 (
@@ -521,7 +529,10 @@ namespace viNews.Controllers
                                     (filter.Data, ItemsToBeFetched);
 
                     // we might fetch less news then what the pages says
-                    // hence check here also so it doesnt throw exception
+                    // hence check here also so it doesnt throw exception;
+                    // a page that starts past the news fetched gives null
+                    if (collNews.Count < ItemsNeeded)
+                        return null;
                     if (collNews.Count < ItemsToBeFetched)
                         return collNews.GetRange
                                         (
@@ -553,12 +564,15 @@ namespace viNews.Controllers
 		private static DataFilter FillFilter(IDataReader dr)
 		{
 			// Only the first row becomes a filter; an empty reader gives null.
-			while (dr.Read())
+			using (dr)
 			{
-				return ActualRead(dr);
-			}
+				while (dr.Read())
+				{
+					return ActualRead(dr);
+				}
 
-            return null;
+				return null;
+			}
         }
         #endregion //FillFilter
 
@@ -576,10 +590,13 @@ namespace viNews.Controllers
             
             // One filter per row; several rows for one module leave GetFilter returning the first
             // found.
-            while (dr.Read())
-			{
-                dataFilterColl.Add(ActualRead(dr));
-			}
+            using (dr)
+            {
+                while (dr.Read())
+                {
+                    dataFilterColl.Add(ActualRead(dr));
+                }
+            }
 
             return dataFilterColl;
         }
@@ -621,6 +638,7 @@ namespace viNews.Controllers
             /// Event registeration flay
             /// </summary>
         private static bool bEventRegistered = false;
+        private static readonly object EventLock = new object();
         #endregion // private variables
 
         #endregion //private methods

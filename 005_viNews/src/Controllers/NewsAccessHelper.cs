@@ -75,21 +75,24 @@ namespace viNews.Controllers
                 int count = 0;
 
                 // get data from the database
-                IDataReader dr = viNewsDataProvider.Provider.GetNewsCountByCategory(category.CategoryId);
                 // No row or a null value caches a count of 0.
-                if (dr.Read())
+                using (IDataReader dr = viNewsDataProvider.Provider.GetNewsCountByCategory(category.CategoryId))
                 {
-                    //storing data in object
-                    if (!dr.IsDBNull(0))
+                    if (dr.Read())
                     {
-                        count = dr.GetInt32(0);
+                        //storing data in object
+                        if (!dr.IsDBNull(0))
+                        {
+                            count = dr.GetInt32(0);
+                        }
                     }
                 }
                 DataCache.SetCache(CacheKey, count, new System.TimeSpan(0, 20, 0));
+                CacheItem = count;
             }
 
-            // Re-read from the cache; an eviction between set and get makes the int cast throw.
-            return (int)DataCache.GetCache(CacheKey);
+            // The count just read, or the cached one.
+            return (int)CacheItem;
         }
         #endregion // GetNews(category,count)
 
@@ -123,20 +126,22 @@ namespace viNews.Controllers
                 int count = 0;
 
                 // get data from the database
-                IDataReader dr = viNewsDataProvider.Provider.GetNewsCountByTag(tag.TagId);
-                if (dr.Read())
+                using (IDataReader dr = viNewsDataProvider.Provider.GetNewsCountByTag(tag.TagId))
                 {
-                    //storing data in object
-                    if (!dr.IsDBNull(0))
+                    if (dr.Read())
                     {
-                        count = dr.GetInt32(0);
+                        //storing data in object
+                        if (!dr.IsDBNull(0))
+                        {
+                            count = dr.GetInt32(0);
+                        }
                     }
                 }
                 DataCache.SetCache(CacheKey, count, new System.TimeSpan(0, 20, 0));
+                CacheItem = count;
             }
 
-            // Same re-read from cache as above, with the same eviction risk.
-            return (int)DataCache.GetCache(CacheKey);
+            return (int)CacheItem;
         }
         #endregion //GetNews(tag,count)
 

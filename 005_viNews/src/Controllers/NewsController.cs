@@ -80,7 +80,10 @@ namespace viNews.Controllers
         {
             // The provider call is expected to return the new id in the first column; the
             // remaining fields travel in the order the provider signature expects.
-            IDataReader dr = viNewsDataProvider.Provider
+            // Stays 0 when the reader yields no row or only nulls, so callers cannot tell a failed
+            // insert from a missing id by anything but 0.
+            int id = 0;
+            using (IDataReader dr = viNewsDataProvider.Provider
                 .AddNews(
                         news.Title,
                         news.Date,
@@ -90,16 +93,14 @@ namespace viNews.Controllers
                         news.Summary,
                         news.Publish,
                         news.Url,
-                        description);
-
-            // Stays 0 when the reader yields no row or only nulls, so callers cannot tell a failed
-            // insert from a missing id by anything but 0.
-            int id = 0;
-            // Every row is read, so with several rows the last non-null first column wins.
-            while (dr.Read())
+                        description))
             {
-                if (dr[0] != System.Convert.DBNull)
-                    id = (int)dr[0];
+                // Every row is read, so with several rows the last non-null first column wins.
+                while (dr.Read())
+                {
+                    if (dr[0] != System.Convert.DBNull)
+                        id = (int)dr[0];
+                }
             }
 
             // Drops every cache entry tied to the "news" marker so lists, counts and links built
@@ -229,23 +230,25 @@ namespace viNews.Controllers
             if (news_Description == null)
             {
                 // get data from the database
-                IDataReader dr = viNewsDataProvider.Provider.GetNewsDescription(NewsId);
                 // An absent row or a null column leaves the description null and nothing is
                 // cached, so the next call queries again.
-                if (dr.Read())
+                using (IDataReader dr = viNewsDataProvider.Provider.GetNewsDescription(NewsId))
                 {
-                    //storing data in object
-                    if (!dr.IsDBNull(0))
+                    if (dr.Read())
                     {
-                        // Image links are resolved once here before caching, so the cache holds
-                        // the display-ready text, not the stored text.
-                        news_Description = dr.GetString(0);
-                        if (news_Description == null)
-                            return null;
+                        //storing data in object
+                        if (!dr.IsDBNull(0))
+                        {
+                            // Image links are resolved once here before caching, so the cache holds
+                            // the display-ready text, not the stored text.
+                            news_Description = dr.GetString(0);
+                            if (news_Description == null)
+                                return null;
 
-                        //resolve image urls
-                        news_Description = ImageController.ResolveImagesForDisplay(news_Description);
-                        DataCache.SetCache(CacheKey, news_Description, new System.TimeSpan(0, NEWS_DESCRIPTION_EXPIRY, 0));
+                            //resolve image urls
+                            news_Description = ImageController.ResolveImagesForDisplay(news_Description);
+                            DataCache.SetCache(CacheKey, news_Description, new System.TimeSpan(0, NEWS_DESCRIPTION_EXPIRY, 0));
+                        }
                     }
                 }
             }
@@ -367,21 +370,23 @@ namespace viNews.Controllers
                 int count = 0;
 
                 // get data from the database
-                IDataReader dr = viNewsDataProvider.Provider.GetNewsCount();
-                if (dr.Read())
+                using (IDataReader dr = viNewsDataProvider.Provider.GetNewsCount())
                 {
-                    //storing data in object
-                    if (!dr.IsDBNull(0))
+                    if (dr.Read())
                     {
-                        count = dr.GetInt32(0);
+                        //storing data in object
+                        if (!dr.IsDBNull(0))
+                        {
+                            count = dr.GetInt32(0);
+                        }
                     }
                 }
                 DataCache.SetCache("newsCount", count, new System.TimeSpan(0, NEWS_EXPIRY, 0));
+                CacheItem = count;
             }
 
-            // Read again from the cache rather than using the local value; if the entry is evicted
-            // between set and get, the cast of null to int throws.
-            return (int)DataCache.GetCache("newsCount");
+            // The count just read, or the cached one.
+            return (int)CacheItem;
         }
         #endregion // GetNewsCount
 
@@ -455,15 +460,17 @@ namespace viNews.Controllers
         /// <returns> News</returns>
         internal static News FillNews(IDataReader dr)
         {
-            // Only the first row is used; any further rows are ignored and the reader is left
-            // open.
-            while (dr.Read())
+            // Only the first row is used; any further rows are ignored, and the reader is closed.
+            using (dr)
             {
-                return ActualRead(dr);
-            }
+                while (dr.Read())
+                {
+                    return ActualRead(dr);
+                }
 
-            // datareader is empty return null
-            return null;
+                // datareader is empty return null
+                return null;
+            }
         }
         #endregion // FillNews
 
@@ -480,9 +487,12 @@ namespace viNews.Controllers
 
             // Rows keep the order the provider returns them in, which the paging code relies on as
             // newest first.
-            while (dr.Read())
+            using (dr)
             {
-                newsColl.Add(ActualRead(dr));
+                while (dr.Read())
+                {
+                    newsColl.Add(ActualRead(dr));
+                }
             }
 
             return newsColl;

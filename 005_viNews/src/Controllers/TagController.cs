@@ -26,13 +26,15 @@ namespace viNews.Controllers
             if (tags == null)
             {
                 tags = new List<Tag>();
-                IDataReader dr = viNewsDataProvider.Provider.GetTags();
-                while (dr.Read())
+                using (IDataReader dr = viNewsDataProvider.Provider.GetTags())
                 {
-                    Tag tag = new Tag();
-                    if (dr["TagId"] != DBNull.Value) tag.TagId = (int)dr["TagId"];
-                    if (dr["Name"] != DBNull.Value) tag.Name = (string)dr["Name"];
-                    tags.Add(tag);
+                    while (dr.Read())
+                    {
+                        Tag tag = new Tag();
+                        if (dr["TagId"] != DBNull.Value) tag.TagId = (int)dr["TagId"];
+                        if (dr["Name"] != DBNull.Value) tag.Name = (string)dr["Name"];
+                        tags.Add(tag);
+                    }
                 }
                 DataCache.SetCache(KEY_ALL_TAGS, tags);
             }
