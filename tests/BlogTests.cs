@@ -263,11 +263,13 @@ namespace Tests
                 NewFilter(70003, DataFilterController.FILTER.LATEST_BY_TAG, tag.TagId.ToString(), 2);
                 Assert.Equal(new[] { c, b }, Ids(DataFilterController.GetFilteredData(70003)));
                 Assert.Equal(new[] { a }, Ids(DataFilterController.GetFilteredData(70003, 1)));
+                Assert.Null(DataFilterController.GetFilteredData(70003, 3));
 
                 NewFilter(70004, DataFilterController.FILTER.POSTS_LIST, a + "," + c + ",999999," + b, 2);
                 Assert.Equal(new[] { a, c }, Ids(DataFilterController.GetFilteredData(70004)));
                 Assert.Equal(1, DataFilterController.GetFilteredDataPagesCount(70004));
                 Assert.Equal(new[] { b }, Ids(DataFilterController.GetFilteredData(70004, 1)));
+                Assert.Null(DataFilterController.GetFilteredData(70004, 3));
             });
         }
 
@@ -333,8 +335,11 @@ namespace Tests
                 int b = NewPost("Tagged", new DateTime(2150, 8, 1), "Bea");
                 NewPost("Linked later", new DateTime(2150, 6, 1));
                 NewCategory("Rewrites", a);
+                NewCategory("Q&A", a);
                 TagController.AddTag(new Tag("Sunny"));
                 TagController.InsertTag(TagController.GetTag("sunny").TagId, b);
+                TagController.AddTag(new Tag("R&D"));
+                TagController.InsertTag(TagController.GetTag("R&D").TagId, a);
                 return new[] { a, b };
             });
 
@@ -343,7 +348,10 @@ namespace Tests
             Assert.Equal("Blog page", Site.Title(author));
             Assert.Contains(">Tagged</a></h3>", author.Text);
             Assert.DoesNotContain(">Addressed</a></h3>", author.Text);
-            Assert.Contains("<p>Addressed</p>", Site.Request("blog/post/" + ids[0] + "/addressed.aspx").Text);
+            string full = Site.Request("blog/post/" + ids[0] + "/addressed.aspx").Text;
+            Assert.Contains("<p>Addressed</p>", full);
+            Assert.Contains("/Blog/Category/Q%26A.aspx\" rel=\"category\">Q&amp;A</a>", full);
+            Assert.Contains("/Blog/Tag/R%26D.aspx\" rel=\"tag\">R&amp;D</a>", full);
             string category = Site.Request("Blog/Category/Rewrites.aspx").Text;
             Assert.Contains(">Addressed</a></h3>", category);
             Assert.DoesNotContain(">Tagged</a></h3>", category);

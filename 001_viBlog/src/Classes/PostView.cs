@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Web;
 using System.Web.UI;
 using viBlog.Controllers;
 
@@ -87,7 +89,7 @@ namespace viBlog.Classes
 
         /// <summary>
         /// Builds comma-separated category links, or null when there are none. The category name is
-        /// inserted into both the URL and the link text unencoded.
+        /// escaped in the URL and encoded in the link text.
         /// </summary>
         public string GetCategories()
         {
@@ -102,8 +104,8 @@ namespace viBlog.Classes
             foreach (Category category in categories)
             {
                 links.Add(string.Format(link,
-                    telvatec.SmartEngine.Utility.WebRoots.GetWebRoot() + "Blog/Category/" + category.Name + ".aspx",
-                    category.Name));
+                    telvatec.SmartEngine.Utility.WebRoots.GetWebRoot() + "Blog/Category/" + Uri.EscapeDataString(category.Name ?? "") + ".aspx",
+                    HttpUtility.HtmlEncode(category.Name)));
             }
             // Example: categories "News" and "Tech" give two links to Blog/Category/News.aspx and
             // Blog/Category/Tech.aspx, joined with ", ".
@@ -126,8 +128,8 @@ namespace viBlog.Classes
             foreach (Tag tag in tags)
             {
                 links.Add(string.Format(link,
-                    telvatec.SmartEngine.Utility.WebRoots.GetWebRoot() + "Blog/Tag/" + tag.Name + ".aspx",
-                    tag.Name));
+                    telvatec.SmartEngine.Utility.WebRoots.GetWebRoot() + "Blog/Tag/" + Uri.EscapeDataString(tag.Name ?? "") + ".aspx",
+                    HttpUtility.HtmlEncode(tag.Name)));
             }
             return string.Join(", ", links.ToArray());
 

@@ -20,7 +20,6 @@ namespace viBlog.Controllers
         /// comment keys and the viBlog tag and category keys.
         /// </summary>
         public const string KEY_BLOG_SETTINGS = "blogSettings";
-        private static Hashtable _Settings;
 
  
         public static string BlogName
@@ -101,23 +100,25 @@ namespace viBlog.Controllers
         {
             get
             {
-                // _Settings is reassigned from the cache on every access, so the field is only a
-                // scratch variable, not a second cache.
-                _Settings = DataCache.GetCache(KEY_BLOG_SETTINGS) as Hashtable;
+                // _Settings is read from the cache on every access; each call fills its own
+                // table, so concurrent reloads do not share one.
+                Hashtable _Settings = DataCache.GetCache(KEY_BLOG_SETTINGS) as Hashtable;
 
                 if (_Settings == null)
                 {
                     _Settings = new Hashtable();
-                    IDataReader dr = viBlogDataProvider.Provider.GetBlogSettings();
-                    while (dr.Read())
+                    using (IDataReader dr = viBlogDataProvider.Provider.GetBlogSettings())
                     {
-                        if (dr["SettingName"] != DBNull.Value)
+                        while (dr.Read())
                         {
-                            // A DBNull value is stored as "" so that the key still exists for
-                            // Contains and ContainsKey.
-                            if (dr["SettingValue"] != DBNull.Value)
-                                _Settings[(string)dr["SettingName"]] = (string)dr["SettingValue"];
-                            else _Settings[(string)dr["SettingName"]] = "";
+                            if (dr["SettingName"] != DBNull.Value)
+                            {
+                                // A DBNull value is stored as "" so that the key still exists for
+                                // Contains and ContainsKey.
+                                if (dr["SettingValue"] != DBNull.Value)
+                                    _Settings[(string)dr["SettingName"]] = (string)dr["SettingValue"];
+                                else _Settings[(string)dr["SettingName"]] = "";
+                            }
                         }
                     }
 

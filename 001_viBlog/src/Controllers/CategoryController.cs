@@ -153,11 +153,14 @@ namespace viBlog.Controllers
         private static List<DataCount> FillCategoryPostsCount(IDataReader dr)
         {
             List<DataCount> results = new List<DataCount>();
-            while (dr.Read())
+            using (dr)
             {
-                results.Add(ActualReadCategoryPostsCount(dr));
+                while (dr.Read())
+                {
+                    results.Add(ActualReadCategoryPostsCount(dr));
+                }
+                return results;
             }
-            return results;
         }
 
         private static DataCount ActualReadCategoryPostsCount(IDataReader dr)
@@ -174,11 +177,14 @@ namespace viBlog.Controllers
         private static List<Category> FillCategories(IDataReader dr)
         {
             List<Category> results = new List<Category>();
-            while (dr.Read())
+            using (dr)
             {
-                results.Add(ActualRead(dr));
+                while (dr.Read())
+                {
+                    results.Add(ActualRead(dr));
+                }
+                return results;
             }
-            return results;
         }
 
         /// <summary>

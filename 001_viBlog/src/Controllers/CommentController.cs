@@ -123,13 +123,15 @@ namespace viBlog.Controllers
         /// </summary>
         public static int AddComment(Comment comment)
         {
-            IDataReader dr = viBlogDataProvider.Provider.AddComment(comment.PostId, comment.Author, comment.Email, comment.Website, comment.Date, comment.Content, comment.IsApproved);
             int id = 0;
             // Reads every row so that the last non-null id is the one kept.
-            while (dr.Read())
+            using (IDataReader dr = viBlogDataProvider.Provider.AddComment(comment.PostId, comment.Author, comment.Email, comment.Website, comment.Date, comment.Content, comment.IsApproved))
             {
-                if (dr[0] != DBNull.Value)
-                    id = (int)dr[0];
+                while (dr.Read())
+                {
+                    if (dr[0] != DBNull.Value)
+                        id = (int)dr[0];
+                }
             }
 
             // Clears the cache after the insert, so a provider exception leaves the cached lists
@@ -164,11 +166,14 @@ namespace viBlog.Controllers
         private static List<DataCount> FillCommentsCount(IDataReader dr)
         {
             List<DataCount> results = new List<DataCount>();
-            while (dr.Read())
+            using (dr)
             {
-                results.Add(ActualReadCommentsCount(dr));
+                while (dr.Read())
+                {
+                    results.Add(ActualReadCommentsCount(dr));
+                }
+                return results;
             }
-            return results;
         }
 
         
@@ -188,11 +193,14 @@ namespace viBlog.Controllers
         private static List<Comment> FillComments(IDataReader dr)
         {             
             List<Comment> results = new List<Comment>();
-            while (dr.Read())
+            using (dr)
             {
-                results.Add(ActualRead(dr));
+                while (dr.Read())
+                {
+                    results.Add(ActualRead(dr));
+                }
+                return results;
             }
-            return results;
         }
 
         /// <summary>

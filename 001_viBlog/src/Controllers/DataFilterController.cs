@@ -103,25 +103,31 @@ namespace viBlog.Controllers
 
         private static viBlogDataFilter FillFilter(IDataReader dr)
         {
-            while (dr.Read())
+            using (dr)
             {
-                // normal read;
-                return ActualRead(dr);
-            }
+                while (dr.Read())
+                {
+                    // normal read;
+                    return ActualRead(dr);
+                }
 
-            return null;
+                return null;
+            }
         }
 
         private static List<viBlogDataFilter> FillFilters(IDataReader dr)
         {
             List<viBlogDataFilter> filterlist = new List<viBlogDataFilter>();
-            while (dr.Read())
+            using (dr)
             {
-                // normal read;
-                filterlist.Add(ActualRead(dr));
-            }
+                while (dr.Read())
+                {
+                    // normal read;
+                    filterlist.Add(ActualRead(dr));
+                }
 
-            return filterlist;
+                return filterlist;
+            }
         }
 
         private static viBlogDataFilter ActualRead(IDataReader dr)
@@ -313,6 +319,9 @@ namespace viBlog.Controllers
 
                         posts = PostController.GetPosts(c, count);
 
+                        // A page that starts past the posts fetched gives null.
+                        if (posts.Count < df.ItemsCount * PageNo)
+                            return null;
                         if (posts.Count < count)
                             return posts.GetRange(df.ItemsCount * PageNo, posts.Count - df.ItemsCount * PageNo);
                         else
@@ -328,6 +337,9 @@ namespace viBlog.Controllers
                         count = df.ItemsCount * PageNo + df.ItemsCount;
                         posts = PostController.GetPosts(t, count);
 
+                        // A page that starts past the posts fetched gives null.
+                        if (posts.Count < df.ItemsCount * PageNo)
+                            return null;
                         if (posts.Count < count)
                             return posts.GetRange(df.ItemsCount * PageNo, posts.Count - df.ItemsCount * PageNo);
                         else
@@ -343,6 +355,9 @@ namespace viBlog.Controllers
                     // relies on a non-null list for the slice that follows.
                     posts = PostController.GetPosts(df.Data, count);
 
+                    // A page that starts past the posts fetched gives null.
+                    if (posts.Count < df.ItemsCount * PageNo)
+                        return null;
                     if (posts.Count < count)
                         return posts.GetRange(df.ItemsCount * PageNo, posts.Count - df.ItemsCount * PageNo);
                     else

@@ -84,22 +84,24 @@ namespace viBlog.Controllers
             string res = (string)DataCache.GetCache(key);
             if (res == null)
             {
-                IDataReader res1 = viBlogDataProvider.Provider.GetPostDescription(PostId);
                 // Only the first row and first column are read; when there is no row or the value
                 // is DBNull, nothing is cached and null is returned.
-                if (res1.Read())
+                using (IDataReader res1 = viBlogDataProvider.Provider.GetPostDescription(PostId))
                 {
-                    if (!res1.IsDBNull(0))
+                    if (res1.Read())
                     {
-                        res = res1.GetString(0);
+                        if (!res1.IsDBNull(0))
+                        {
+                            res = res1.GetString(0);
 
-                        if (res == null)
-                            return null;
+                            if (res == null)
+                                return null;
 
-                        // Images are resolved before caching, so the cache holds display-ready
-                        // text.
-                        res = ImageController.ResolveImagesForDisplay(res);
-                        DataCache.SetCache(key, res, new TimeSpan(0, POST_DESCRIPTION_EXPIRY, 0));
+                            // Images are resolved before caching, so the cache holds display-ready
+                            // text.
+                            res = ImageController.ResolveImagesForDisplay(res);
+                            DataCache.SetCache(key, res, new TimeSpan(0, POST_DESCRIPTION_EXPIRY, 0));
+                        }
                     }
                 }
             }
@@ -157,14 +159,16 @@ namespace viBlog.Controllers
         /// <returns>ID of the newly added Post</returns>
         public static int AddPost(Post post, string description)
         {
-            IDataReader dr = viBlogDataProvider.Provider.AddPost(post.Title, post.Author, post.Date, post.Summary, post.Url, description);
 
             int id = 0;
             // Reads every row and keeps the last non-null first column as the new ID; 0 is
             // returned when none is given.
-            while (dr.Read())
+            using (IDataReader dr = viBlogDataProvider.Provider.AddPost(post.Title, post.Author, post.Date, post.Summary, post.Url, description))
             {
-                if (dr[0] != DBNull.Value) id = (int)dr[0];
+                while (dr.Read())
+                {
+                    if (dr[0] != DBNull.Value) id = (int)dr[0];
+                }
             }
 
             // Clears every cache key beginning with "post", including lists, counts, archives and
@@ -199,25 +203,31 @@ namespace viBlog.Controllers
         private static Post FillPost(IDataReader dr)
         {
             // Returns after the first row; null when the reader is empty.
-            while (dr.Read())
+            using (dr)
             {
-                // normal read;
-                return ActualRead(dr);
-            }
+                while (dr.Read())
+                {
+                    // normal read;
+                    return ActualRead(dr);
+                }
 
-            return null;
+                return null;
+            }
         }
 
         private static List<Post> FillPosts(IDataReader dr)
         {
             List<Post> postlist = new List<Post>();
-            while (dr.Read())
+            using (dr)
             {
-                // normal read;
-                postlist.Add(ActualRead(dr));
-            }
+                while (dr.Read())
+                {
+                    // normal read;
+                    postlist.Add(ActualRead(dr));
+                }
 
-            return postlist;
+                return postlist;
+            }
         }
 
         /// <summary>
@@ -246,13 +256,16 @@ namespace viBlog.Controllers
         private static List<ArchiveData> FillArchives(IDataReader dr)
         {
             List<ArchiveData> archivelist = new List<ArchiveData>();
-            while (dr.Read())
+            using (dr)
             {
-                // normal read;
-                archivelist.Add(ActualReadArchive(dr));
-            }
+                while (dr.Read())
+                {
+                    // normal read;
+                    archivelist.Add(ActualReadArchive(dr));
+                }
 
-            return archivelist;
+                return archivelist;
+            }
         }
 
         private static ArchiveData ActualReadArchive(IDataReader dr)
@@ -407,23 +420,25 @@ namespace viBlog.Controllers
         {
             // A stored count of 0 is still a non-null boxed value, so it is cached like any other
             // count.
-            if (DataCache.GetCache("postsCount") == null)
+            object cached = DataCache.GetCache("postsCount");
+            if (cached == null)
             {
                 int count = 0;
-                IDataReader dr = viBlogDataProvider.Provider.GetPostsCount();
-                if (dr.Read())
+                using (IDataReader dr = viBlogDataProvider.Provider.GetPostsCount())
                 {
-                    if (!dr.IsDBNull(0))
+                    if (dr.Read())
                     {
-                        count = dr.GetInt32(0);
+                        if (!dr.IsDBNull(0))
+                        {
+                            count = dr.GetInt32(0);
+                        }
                     }
                 }
                 DataCache.SetCache("postsCount", count, new TimeSpan(0, POST_BY_URL_EXPIRY, 0));
+                cached = count;
             }
 
-            // Reads from the cache a second time; this assumes the entry has not been evicted
-            // between SetCache and this line.
-            return (int)DataCache.GetCache("postsCount");
+            return (int)cached;
         }
 
         /// <summary>
@@ -434,21 +449,25 @@ namespace viBlog.Controllers
         public static int GetPostsCount(Category category)
         {
             string key = string.Format("postsCountByCategory_{0}", category.CategoryId);
-            if (DataCache.GetCache(key) == null)
+            object cached = DataCache.GetCache(key);
+            if (cached == null)
             {
                 int count = 0;
-                IDataReader dr = viBlogDataProvider.Provider.GetPostsCountByCategory(category.CategoryId);
-                if (dr.Read())
+                using (IDataReader dr = viBlogDataProvider.Provider.GetPostsCountByCategory(category.CategoryId))
                 {
-                    if (!dr.IsDBNull(0))
+                    if (dr.Read())
                     {
-                        count = dr.GetInt32(0);
+                        if (!dr.IsDBNull(0))
+                        {
+                            count = dr.GetInt32(0);
+                        }
                     }
                 }
                 DataCache.SetCache(key, count, new TimeSpan(0, POST_BY_URL_EXPIRY, 0));
+                cached = count;
             }
 
-            return (int)DataCache.GetCache(key);
+            return (int)cached;
         }
 
         /// <summary>
@@ -459,21 +478,25 @@ namespace viBlog.Controllers
         public static int GetPostsCount(Tag tag)
         {
             string key = string.Format("postsCountByTag_{0}", tag.TagId);
-            if (DataCache.GetCache(key) == null)
+            object cached = DataCache.GetCache(key);
+            if (cached == null)
             {
                 int count = 0;
-                IDataReader dr = viBlogDataProvider.Provider.GetPostsCountByTag(tag.TagId);
-                if (dr.Read())
+                using (IDataReader dr = viBlogDataProvider.Provider.GetPostsCountByTag(tag.TagId))
                 {
-                    if (!dr.IsDBNull(0))
+                    if (dr.Read())
                     {
-                        count = dr.GetInt32(0);
+                        if (!dr.IsDBNull(0))
+                        {
+                            count = dr.GetInt32(0);
+                        }
                     }
                 }
                 DataCache.SetCache(key, count, new TimeSpan(0, POST_BY_URL_EXPIRY, 0));
+                cached = count;
             }
 
-            return (int)DataCache.GetCache(key);
+            return (int)cached;
         }
 
         /// <summary>
@@ -487,7 +510,8 @@ namespace viBlog.Controllers
             // This uses the same per-ID lookups as GetPosts(string, int), but counts every valid
             // post with no limit.
             string key = string.Format("postCountByList_{0}", PostsList);
-            if (DataCache.GetCache(key) == null)
+            object cached = DataCache.GetCache(key);
+            if (cached == null)
             {
                 List<Post> posts = new List<Post>();
                 // split the list
@@ -505,9 +529,10 @@ namespace viBlog.Controllers
                 }
 
                 DataCache.SetCache(key, posts.Count, new TimeSpan(0, POST_BY_URL_EXPIRY, 0));
+                cached = posts.Count;
             }
 
-            return (int)DataCache.GetCache(key);
+            return (int)cached;
         }
     }
 }

@@ -117,11 +117,14 @@ namespace viBlog.Controllers
         private static List<DataCount> FillTagCount(IDataReader dr)
         {
             List<DataCount> results = new List<DataCount>();
-            while (dr.Read())
+            using (dr)
             {
-                results.Add(ActualReadTagsCount(dr));
+                while (dr.Read())
+                {
+                    results.Add(ActualReadTagsCount(dr));
+                }
+                return results;
             }
-            return results;
         }
 
         private static DataCount ActualReadTagsCount(IDataReader dr)
@@ -140,22 +143,28 @@ namespace viBlog.Controllers
         /// </summary>
         private static Tag FillTag(IDataReader dr)
         {
-            while (dr.Read())
+            using (dr)
             {
-                return ActualRead(dr); 
+                while (dr.Read())
+                {
+                    return ActualRead(dr); 
+                }
+                return null;
             }
-            return null;
         }
 
         
         private static List<Tag> FillTags(IDataReader dr)
         {
             List<Tag> results = new List<Tag>();
-            while (dr.Read())
+            using (dr)
             {
-                results.Add(ActualRead(dr));
+                while (dr.Read())
+                {
+                    results.Add(ActualRead(dr));
+                }
+                return results;
             }
-            return results;
         }
 
         

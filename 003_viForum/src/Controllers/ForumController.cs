@@ -89,7 +89,8 @@ namespace viForum.Controllers
             string cacheKey = string.Format(KEY_POST_COUNT_BY_FORUM, ForumId);
             // The count is boxed in the cache, so a null check is needed; 0 is a valid cached
             // value and is not treated as a miss.
-            if (DataCache.GetCache(cacheKey) == null)
+            object cached = DataCache.GetCache(cacheKey);
+            if (cached == null)
             {
                 int Count = 0;
                 using (IDataReader dr = viForumDataProvider.Provider.GetPostCount(ForumId))
@@ -103,11 +104,10 @@ namespace viForum.Controllers
                 }
 
                 DataCache.SetCache(cacheKey, Count);
+                cached = Count;
             }
 
-            // Reads the cache a second time; this relies on the entry still being there right
-            // after SetCache.
-            return (int)DataCache.GetCache(cacheKey);
+            return (int)cached;
         }
 
         /// <summary>

@@ -79,7 +79,8 @@ namespace viForum.Controllers
         public static int GetRepliesCount(int ThreadId)
         {
             string cacheKey = string.Format(KEY_REPLIES_COUNT_BY_THREAD, ThreadId);
-            if (DataCache.GetCache(cacheKey) == null)
+            object cached = DataCache.GetCache(cacheKey);
+            if (cached == null)
             {
                 int Count = 0;
                 using (IDataReader dr = viForumDataProvider.Provider.GetRepliesCount(ThreadId))
@@ -91,9 +92,10 @@ namespace viForum.Controllers
                 }
 
                 DataCache.SetCache(cacheKey, Count);
+                cached = Count;
             }
 
-            return (int)DataCache.GetCache(cacheKey);
+            return (int)cached;
         }
 
         public static Reply GetLatestReply(int ThreadId)

@@ -86,7 +86,8 @@ namespace viForum.Controllers
         public static int GetThreadCount(int ForumId)
         {
             string cacheKey = string.Format(KEY_THREAD_COUNT_BY_FORUM, ForumId);
-            if (DataCache.GetCache(cacheKey) == null)
+            object cached = DataCache.GetCache(cacheKey);
+            if (cached == null)
             {
                 int Count = 0;
                 using (IDataReader dr = viForumDataProvider.Provider.GetThreadCount(ForumId))
@@ -98,10 +99,10 @@ namespace viForum.Controllers
                 }
 
                 DataCache.SetCache(cacheKey, Count);
+                cached = Count;
             }
             
-            // Count is boxed in the cache, so a cached 0 is still a hit.
-            return (int)DataCache.GetCache(cacheKey);
+            return (int)cached;
         }
 
         public static Thread GetLatestThread(int ForumId)

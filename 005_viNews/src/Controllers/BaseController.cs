@@ -16,7 +16,6 @@ namespace viNews.Controllers
     public class BaseController
     {
         public const string KEY_BASE_SETTINGS = "newsBaseSettings";
-        private static Hashtable _Settings;
 
         /// <summary>
         /// Page that /news leads to; 0 when the setting is missing
@@ -38,7 +37,8 @@ namespace viNews.Controllers
         {
             get
             {
-                _Settings = (Hashtable)DataCache.GetCache(KEY_BASE_SETTINGS);
+                // Each call fills its own table, so concurrent reloads do not share one.
+                Hashtable _Settings = (Hashtable)DataCache.GetCache(KEY_BASE_SETTINGS);
                 if (_Settings == null)
                 {
                     _Settings = new Hashtable();
