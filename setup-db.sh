@@ -17,7 +17,7 @@ as_postgres "psql -tAc \"SELECT 1 FROM pg_roles WHERE rolname = '$user'\"" | gre
 [ "$2" = "--reset" ] && as_postgres "dropdb --if-exists $db"
 if ! as_postgres "psql -tAc \"SELECT 1 FROM pg_database WHERE datname = '$db'\"" | grep -q 1; then
     as_postgres "createdb -O $user $db"
-    for schema in 008_telvatecSmartEngine/schema.sql 002_viBlog/schema.sql 004_viForum/schema.sql 006_viNews/schema.sql; do
+    for schema in telvatec.SmartEngine/schema.sql viBlog/schema.sql viForum/schema.sql viNews/schema.sql; do
         PGPASSWORD=$password psql -q -v ON_ERROR_STOP=1 -h 127.0.0.1 -U "$user" -d "$db" -f "$schema"
     done
 fi
