@@ -79,10 +79,10 @@ namespace telvatec.SmartEngine.Site
             {
                 // Always reads again from the cache; each call fills its own table, so concurrent
                 // reloads do not share one.
-                Hashtable _Settings = (Hashtable)DataCache.GetCache(KEY_SITE_SETTINGS);
-                if (_Settings == null)
+                Hashtable settings = (Hashtable)DataCache.GetCache(KEY_SITE_SETTINGS);
+                if (settings == null)
                 {
-                    _Settings = new Hashtable();
+                    settings = new Hashtable();
                     using (IDataReader dr = SmartEngineDataProvider.Provider.GetSiteSettings())
                     {
                         while (dr.Read())
@@ -91,17 +91,17 @@ namespace telvatec.SmartEngine.Site
                             if (dr["SettingName"] != DBNull.Value)
                             {
                                 if (dr["SettingValue"] != DBNull.Value)
-                                    _Settings[(string)dr["SettingName"]] = (string)dr["SettingValue"];
+                                    settings[(string)dr["SettingName"]] = (string)dr["SettingValue"];
                                 else
-                                    _Settings[(string)dr["SettingName"]] = "";
+                                    settings[(string)dr["SettingName"]] = "";
                             }
                         }
                     }
                     // Stored with no expiry time, so the entry lives until AddSetting or
                     // DeleteSetting clears it.
-                    DataCache.SetCache(KEY_SITE_SETTINGS, _Settings);
+                    DataCache.SetCache(KEY_SITE_SETTINGS, settings);
                 }
-                return _Settings;
+                return settings;
             }
         }
 

@@ -66,7 +66,7 @@ namespace viBlog.Controllers
         public static bool ModerateComments
         {
  
-            get { return GetValue(); }
+            get { return GetModerateComments(); }
  
             set { AddSetting("ModerateComments", value.ToString()); }
         }
@@ -75,7 +75,7 @@ namespace viBlog.Controllers
         /// Comparison ignores case, so "True" and "TRUE" both count as true. A missing
         /// ModerateComments row makes ToString throw.
         /// </summary>
-        private static Boolean GetValue()
+        private static Boolean GetModerateComments()
         {
             if (Settings["ModerateComments"].ToString().ToLower() == "true")
             {
@@ -100,13 +100,13 @@ namespace viBlog.Controllers
         {
             get
             {
-                // _Settings is read from the cache on every access; each call fills its own
+                // The table is read from the cache on every access; each call fills its own
                 // table, so concurrent reloads do not share one.
-                Hashtable _Settings = DataCache.GetCache(KEY_BLOG_SETTINGS) as Hashtable;
+                Hashtable settings = DataCache.GetCache(KEY_BLOG_SETTINGS) as Hashtable;
 
-                if (_Settings == null)
+                if (settings == null)
                 {
-                    _Settings = new Hashtable();
+                    settings = new Hashtable();
                     using (IDataReader dr = viBlogDataProvider.Provider.GetBlogSettings())
                     {
                         while (dr.Read())
@@ -116,16 +116,16 @@ namespace viBlog.Controllers
                                 // A DBNull value is stored as "" so that the key still exists for
                                 // Contains and ContainsKey.
                                 if (dr["SettingValue"] != DBNull.Value)
-                                    _Settings[(string)dr["SettingName"]] = (string)dr["SettingValue"];
-                                else _Settings[(string)dr["SettingName"]] = "";
+                                    settings[(string)dr["SettingName"]] = (string)dr["SettingValue"];
+                                else settings[(string)dr["SettingName"]] = "";
                             }
                         }
                     }
 
-                    DataCache.SetCache(KEY_BLOG_SETTINGS, _Settings);
+                    DataCache.SetCache(KEY_BLOG_SETTINGS, settings);
                 }
 
-                return _Settings;
+                return settings;
             }
         }
 

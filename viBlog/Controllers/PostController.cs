@@ -86,13 +86,13 @@ namespace viBlog.Controllers
             {
                 // Only the first row and first column are read; when there is no row or the value
                 // is DBNull, nothing is cached and null is returned.
-                using (IDataReader res1 = viBlogDataProvider.Provider.GetPostDescription(PostId))
+                using (IDataReader reader = viBlogDataProvider.Provider.GetPostDescription(PostId))
                 {
-                    if (res1.Read())
+                    if (reader.Read())
                     {
-                        if (!res1.IsDBNull(0))
+                        if (!reader.IsDBNull(0))
                         {
-                            res = res1.GetString(0);
+                            res = reader.GetString(0);
 
                             if (res == null)
                                 return null;

@@ -169,12 +169,12 @@ namespace viForum.Controllers
             get
             {
                 // Each call fills its own table, so concurrent reloads do not share one.
-                Hashtable _Settings = (Hashtable) DataCache.GetCache(KEY_FORUM_SETTINGS);
+                Hashtable settings = (Hashtable) DataCache.GetCache(KEY_FORUM_SETTINGS);
                 
-                if ( _Settings == null )
+                if ( settings == null )
                 {
                     // build hash table from the data reader
-                    _Settings = new Hashtable();
+                    settings = new Hashtable();
 
                     using (IDataReader reader = Providers.viForumDataProvider.Provider.GetForumSettings())
                     {
@@ -185,16 +185,16 @@ namespace viForum.Controllers
                             if ( reader["SettingName"] != DBNull.Value )
                             {
                                 if (reader["SettingValue"] != DBNull.Value)
-                                    _Settings[(string)reader["SettingName"]] = (string)reader["SettingValue"];
+                                    settings[(string)reader["SettingName"]] = (string)reader["SettingValue"];
                                 else
-                                    _Settings[(string)reader["SettingName"]] = "";                           
+                                    settings[(string)reader["SettingName"]] = "";                           
                             }
                         }
                     }
 
-                    DataCache.SetCache(KEY_FORUM_SETTINGS, _Settings);
+                    DataCache.SetCache(KEY_FORUM_SETTINGS, settings);
                 }
-                return _Settings;
+                return settings;
             }
         }
 

@@ -38,10 +38,10 @@ namespace viNews.Controllers
             get
             {
                 // Each call fills its own table, so concurrent reloads do not share one.
-                Hashtable _Settings = (Hashtable)DataCache.GetCache(KEY_BASE_SETTINGS);
-                if (_Settings == null)
+                Hashtable settings = (Hashtable)DataCache.GetCache(KEY_BASE_SETTINGS);
+                if (settings == null)
                 {
-                    _Settings = new Hashtable();
+                    settings = new Hashtable();
                     using (IDataReader reader = viNewsDataProvider.Provider.GetBaseSettings())
                     {
                         while (reader.Read())
@@ -49,15 +49,15 @@ namespace viNews.Controllers
                             if (reader["SettingName"] != DBNull.Value)
                             {
                                 if (reader["SettingValue"] != DBNull.Value)
-                                    _Settings[(string)reader["SettingName"]] = (string)reader["SettingValue"];
+                                    settings[(string)reader["SettingName"]] = (string)reader["SettingValue"];
                                 else
-                                    _Settings[(string)reader["SettingName"]] = "";
+                                    settings[(string)reader["SettingName"]] = "";
                             }
                         }
                     }
-                    DataCache.SetCache(KEY_BASE_SETTINGS, _Settings);
+                    DataCache.SetCache(KEY_BASE_SETTINGS, settings);
                 }
-                return _Settings;
+                return settings;
             }
         }
     }

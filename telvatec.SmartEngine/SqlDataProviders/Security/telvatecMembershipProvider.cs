@@ -135,8 +135,7 @@ namespace telvatec.SmartEngine.SqlDataProviders.Security
 
     public override MembershipUserCollection GetAllUsers(int pageIndex, int pageSize, out int totalRecords)
     {
-      MembershipUserCollection users = new MembershipUserCollection();
-      users = FillMembershipUserCollection(SqlHelper.ExecuteReader(ConnectionString, "SecurityGetAllUsers"));
+      MembershipUserCollection users = FillMembershipUserCollection(SqlHelper.ExecuteReader(ConnectionString, "SecurityGetAllUsers"));
       totalRecords = users.Count;
       
       return users;
@@ -223,7 +222,7 @@ namespace telvatec.SmartEngine.SqlDataProviders.Security
 
       using (HashAlgorithm sha = new SHA256Managed())
       {
-        byte[] hash = sha.TransformFinalBlock(data, 0, data.Length);
+        sha.TransformFinalBlock(data, 0, data.Length);
 
         return Convert.ToBase64String(sha.Hash);
       }
