@@ -116,15 +116,15 @@ namespace telvatec.SmartEngine.Modules
        
         public static ModuleInfo GetModule(int ModuleId)
         {
-            string _key = string.Format(KEY_MODULE, ModuleId);
+            string key = string.Format(KEY_MODULE, ModuleId);
             // A miss returns null, and so does a lookup for an id with no row, so unknown ids
             // reach the database on every call.
-            ModuleInfo module = (ModuleInfo)DataCache.GetCache(_key);
+            ModuleInfo module = (ModuleInfo)DataCache.GetCache(key);
             if (module == null)
             {
                 // FillModule returns null when the reader has no row.
                 module = FillModule(SmartEngineDataProvider.Provider.GetModule(ModuleId));
-                DataCache.SetCache(_key, module,
+                DataCache.SetCache(key, module,
                     TimeSpan.FromMinutes(MODULE_EXPIRY));
             }
             return module;
@@ -139,17 +139,17 @@ namespace telvatec.SmartEngine.Modules
         
         public static List<ModuleInfo> GetModules(int PageId)
         {
-            string _key = string.Format(KEY_MODULES, PageId);
-            List<ModuleInfo> _Modules = (List<ModuleInfo>)DataCache.GetCache(_key);
-            if (_Modules == null)
+            string key = string.Format(KEY_MODULES, PageId);
+            List<ModuleInfo> modules = (List<ModuleInfo>)DataCache.GetCache(key);
+            if (modules == null)
             {
-                _Modules = FillModules(SmartEngineDataProvider.Provider.GetModules(PageId));
+                modules = FillModules(SmartEngineDataProvider.Provider.GetModules(PageId));
                 // An empty list is still cached, so pages with no modules are not queried again
                 // until the entry expires.
-                DataCache.SetCache(_key, _Modules,
+                DataCache.SetCache(key, modules,
                     TimeSpan.FromMinutes(MODULES_EXPIRY));
             }
-            return _Modules;
+            return modules;
         }
 
 
@@ -163,19 +163,19 @@ namespace telvatec.SmartEngine.Modules
         {
             // Pane is put into the key as given, so panes that differ only by case get separate
             // entries.
-            string _key = string.Format(KEY_MODULES_BY_PAGE_PANE, PageId, Pane);
-            List<ModuleInfo> _Modules = (List<ModuleInfo>)DataCache.GetCache(_key);
-            if (_Modules == null)
+            string key = string.Format(KEY_MODULES_BY_PAGE_PANE, PageId, Pane);
+            List<ModuleInfo> modules = (List<ModuleInfo>)DataCache.GetCache(key);
+            if (modules == null)
             {
                 // Built from the cached page list; the pane comparison is exact and
                 // case-sensitive.
-                _Modules = GetModules(PageId).FindAll(p => p.Pane == Pane);
+                modules = GetModules(PageId).FindAll(p => p.Pane == Pane);
                 // This filtered list expires on its own clock, apart from the full list, so for up
                 // to MODULES_EXPIRY minutes it may not match it.
-                DataCache.SetCache(_key, _Modules,
+                DataCache.SetCache(key, modules,
                     TimeSpan.FromMinutes(MODULES_EXPIRY));
             }
-            return _Modules;
+            return modules;
         }
 
 

@@ -161,20 +161,20 @@ namespace viNews.Controllers
 
             List<News> collNews = new List<News>();
             // Ids keep the order given, and duplicates are returned as many times as they appear.
-            string[] news = NewsList.Split(new char[] { ',' });
-            foreach (string id in news)
+            string[] ids = NewsList.Split(new char[] { ',' });
+            foreach (string id in ids)
             {
                 if (string.IsNullOrEmpty(id))
                     continue;
 
                 // Convert.ToInt32 throws on a non-numeric entry such as "a" or " 5x"; only empty
                 // entries are skipped.
-                News news_ = NewsController.GetNews(System.Convert.ToInt32(id));
+                News newsItem = NewsController.GetNews(System.Convert.ToInt32(id));
                 // Unpublished or missing ids are dropped silently, so the result can be shorter
                 // than the list.
-                if (news_ != null)
+                if (newsItem != null)
                 {
-                    collNews.Add(news_);
+                    collNews.Add(newsItem);
                 }
             }
 
@@ -201,16 +201,16 @@ namespace viNews.Controllers
                 return 0;
 
             List<News> collNews = new List<News>();
-            string[] news = NewsList.Split(new char[] { ',' });
-            foreach (string id in news)
+            string[] ids = NewsList.Split(new char[] { ',' });
+            foreach (string id in ids)
             {
                 if (string.IsNullOrEmpty(id))
                     continue;
 
-                News news_ = NewsController.GetNews(System.Convert.ToInt32(id));
-                if (news_ != null)
+                News newsItem = NewsController.GetNews(System.Convert.ToInt32(id));
+                if (newsItem != null)
                 {
-                    collNews.Add(news_);
+                    collNews.Add(newsItem);
                 }
             }
 
